@@ -1,0 +1,7 @@
+namespace TorraNor.Drawing
+{
+    public interface IHasDefaultValue
+    {
+        bool IsDefault { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TorraNor.Drawing
+{
+    public enum VerticalAlignment
+    {
+        Top,
+        Center,
+        Bottom,
+    }
+}

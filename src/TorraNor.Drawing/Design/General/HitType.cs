@@ -1,0 +1,13 @@
+namespace TorraNor.Drawing.Design
+{
+	internal enum HitType : byte
+	{
+		None = 0,
+		SelectionFrame,
+		GrabHandle,
+		RotationAdornment,
+		ShearAdornment,
+		Element,
+		Vertex,
+	}
+}

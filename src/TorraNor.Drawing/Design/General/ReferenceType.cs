@@ -1,0 +1,9 @@
+namespace TorraNor.Drawing.Design
+{
+	internal enum ReferenceType
+	{
+		Center,
+		PrimarySelection,
+		Absolute,
+	}
+}

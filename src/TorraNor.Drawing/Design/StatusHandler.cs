@@ -1,0 +1,6 @@
+using System.ComponentModel.Design;
+
+namespace TorraNor.Drawing.Design
+{
+    public delegate void StatusHandler(MenuCommand cmd);
+}

@@ -1,0 +1,7 @@
+namespace TorraNor.Drawing
+{
+    public enum ShapeDrawAction
+    {
+        Edge, Fill, EdgeAndFill
+    }
+}

@@ -1,0 +1,5 @@
+using System;
+namespace TorraNor.Drawing.Styles.Design
+{
+	internal delegate void DrawSampleEventHandler(System.Object sender, DrawSampleEventArgs e);
+}

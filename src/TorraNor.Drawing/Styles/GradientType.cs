@@ -1,0 +1,10 @@
+namespace TorraNor.Drawing.Styles
+{
+    public enum GradientType : byte
+    {
+        TwoColor,
+        TwoColorBell,
+        TwoColorTriangular,
+        MultipleColor,
+    }
+}
