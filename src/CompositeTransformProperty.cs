@@ -93,6 +93,7 @@ namespace TorraNor.Drawing.Properties {
 		//*/
 		public FSize Size {
 			get { return (FSize) tsMatrix.TransformRectangleNoTranslation(internalBounds).Size; }
+			set { Bounds = new RectangleF((PointF) Location, value); }
 		}
 		
 		

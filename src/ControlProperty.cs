@@ -51,7 +51,7 @@ namespace TorraNor.Drawing.Properties {
 		/// Gets the <see cref="Control"/>.
 		/// </summary>
 		//*/
-		public Control Control { get { return control; } }
+		public Control Control { get { return control; } set { control = value; } }
 		
 		private Control control;
 		

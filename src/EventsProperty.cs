@@ -100,6 +100,46 @@ namespace TorraNor.Drawing.Properties {
 
 		/*/
 		/// <summary>
+		/// Adds an event handler delegate to the specified event.
+		/// </summary>
+		//*/
+		public void AddHandler(int key, Delegate value) {
+			int i = FindEvent(key);
+			if (i != -1) {
+				entries[i].handler = Delegate.Combine(entries[i].handler, value);
+				return;
+			}
+			if (value == null)
+				return;
+			if (count == entries.Length) {
+				Entry[] temp = new Entry[2 * entries.Length];
+				Array.Copy(entries, 0, temp, 0, count);
+				entries = temp;
+			}
+			entries[count++] = new Entry(key, value);
+		}
+
+
+		/*/
+		/// <summary>
+		/// Removes an event handler delegate from the specified event.
+		/// </summary>
+		//*/
+		public void RemoveHandler(int key, Delegate value) {
+			int i = FindEvent(key);
+			if (i == -1)
+				return;
+			entries[i].handler = Delegate.Remove(entries[i].handler, value);
+			if (entries[i].handler != null)
+				return;
+			--count;
+			Array.Copy(entries, i + 1, entries, i, count - i);
+			entries[count] = new Entry();
+		}
+
+
+		/*/
+		/// <summary>
 		/// Copies the property to a new instance of the same type and returns it.
 		/// </summary>
 		/// <returns>

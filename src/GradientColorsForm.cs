@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using TorraNor.Drawing.Styles.DrawingObjects;
 using TorraNor.Drawing.Styles.Design.ColorEditing;
 
 namespace TorraNor.Drawing.Styles.Design.BrushStyleEditing

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using TorraNor.Drawing.Styles.DrawingObjects;
 using TorraNor.Drawing.Styles.Design.ColorEditing;
 
 namespace TorraNor.Drawing.Styles.Design.BrushStyleEditing
@@ -20,8 +19,8 @@ namespace TorraNor.Drawing.Styles.Design.BrushStyleEditing
 		private HatchBrushStyle newValue;
 		private ColorButton backgroundColorButton;
 		private ColorButton foregroundColorButton;
-		private TorraNor.Drawing.Styles.Design.BrushStyleEditing.OpacityControl backOpacityControl;
-		private TorraNor.Drawing.Styles.Design.BrushStyleEditing.OpacityControl foreOpacityControl;
+		private TorraNor.Drawing.Styles.Design.OpacityControl backOpacityControl;
+		private TorraNor.Drawing.Styles.Design.OpacityControl foreOpacityControl;
 		private System.Windows.Forms.Label backColorLabel;
 		private System.Windows.Forms.Label backOpacityLabel;
 		private System.Windows.Forms.Label foreColorLabel;
@@ -155,7 +154,7 @@ namespace TorraNor.Drawing.Styles.Design.BrushStyleEditing
 			this.hatchStyleBox.Name = "hatchStyleBox";
 			this.hatchStyleBox.Size = new System.Drawing.Size(216, 23);
 			this.hatchStyleBox.TabIndex = 8;
-			this.hatchStyleBox.DrawSample += new TorraNor.Drawing.Styles.Design.BrushStyleEditing.DrawSampleEventHandler(this.hatchStyleBox_DrawSample);
+			this.hatchStyleBox.DrawSample += new TorraNor.Drawing.Styles.Design.DrawSampleEventHandler(this.hatchStyleBox_DrawSample);
 			this.hatchStyleBox.SelectedIndexChanged += new System.EventHandler(this.hatchStyleBox_SelectedIndexChanged);
 			// 
 			// hatchStyleLabel

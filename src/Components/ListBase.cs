@@ -616,6 +616,11 @@ namespace TorraNor.Drawing
 
 		public new partial struct Enumerator : IEnumerator
 		{
+			internal Enumerator(ElementList list)
+			{
+				enumerator = new ObjectList.Enumerator(list);
+			}
+
 			public Element Current
 			{
 				get { return enumerator.GetCurrent() as Element; }

@@ -102,6 +102,30 @@ namespace TorraNor.Drawing
       return new RectangleF( r.X, r.Y, r.Width, r.Height );
     }
 
+    ///<summary>
+    /// Returns the bounding box of the four corners of a rectangle transformed by a matrix.
+    ///</summary>
+    public static RectangleF TransformRectangle( Matrix matrix, RectangleF rectangle )
+    {
+      lock ( corners )
+      {
+        corners[0] = rectangle.Location;
+        corners[1] = new PointF( rectangle.Right, rectangle.Top );
+        corners[2] = new PointF( rectangle.Right, rectangle.Bottom );
+        corners[3] = new PointF( rectangle.Left, rectangle.Bottom );
+        matrix.TransformPoints( corners );
+        float left = corners[0].X, top = corners[0].Y, right = left, bottom = top;
+        for ( int i = 1; i < 4; i++ )
+        {
+          left = Math.Min( left, corners[i].X );
+          top = Math.Min( top, corners[i].Y );
+          right = Math.Max( right, corners[i].X );
+          bottom = Math.Max( bottom, corners[i].Y );
+        }
+        return RectangleF.FromLTRB( left, top, right, bottom );
+      }
+    }
+
     // Computes the scaling of pageUnit, pageScale and dpi.
     // Since it does not consider rotation or skew, it is suitable
     // for computing directional quantities like measurements,

@@ -34,6 +34,11 @@ namespace TorraNor.Drawing
 #endregion
 
 		/// <summary>
+		/// The appSettings key of the .config file that overrides <see cref="DefaultDotsPerInch"/>.
+		/// </summary>
+		public const string Key_Appearance_DefaultDotsPerInch = "TorraNor.Drawing.Appearance.DefaultDotsPerInch";
+
+		/// <summary>
 		/// The default scaling for dots per inch.
 		/// </summary>
 		/// <remarks>Can be overridden in a .config file.  See <see cref="Key_Appearance_DefaultDotsPerInch"/>.</remarks>

@@ -19,7 +19,7 @@ namespace TorraNor.Drawing.Design {
 
 		public void Initialize(RectangleF bounds, Vector reference, float rotationAngle, float shearAngle) {
 			Initialize(reference, rotationAngle, shearAngle);
-			this.length = new Vector(bounds.Size).Length / 2 + lengthAddition;
+			this.length = (float)(new Vector(bounds.Size).Length / 2 + lengthAddition);
 		}
 
 		public void Initialize(Vector reference, float rotationAngle, float shearAngle) {

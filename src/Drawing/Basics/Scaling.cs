@@ -16,7 +16,7 @@ namespace TorraNor.Drawing
 		/// <summary>
 		/// This scaling does not change an object. X and Y are equal to 1.
 		/// </summary>
-		public static readonly Scaling Identity;
+		public static readonly Scaling Identity = new Scaling(1f, 1f);
 
 		/// <summary>
 		/// This scaling changes any object X and Y values to zero. X and Y are equal to 0.
@@ -58,6 +58,16 @@ namespace TorraNor.Drawing
 		{
 			this.sx = scale;
 			this.sy = scale;
+		}
+
+		/// <summary>
+		/// Creates a uniform <b>Scaling</b>, whose X and Y are both equal to the specified factor.
+		/// </summary>
+		/// <param name="factor">The x and y scaling factor.</param>
+		/// <returns>The new <b>Scaling</b>.</returns>
+		public static Scaling FromFactor(float factor)
+		{
+			return new Scaling(factor);
 		}
 
 		/// <summary>

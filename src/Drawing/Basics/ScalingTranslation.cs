@@ -27,7 +27,7 @@ namespace TorraNor.Drawing
 		/// <summary>
 		/// An identity transformation. Does not alter the space it is applied to.
 		/// </summary>
-		public static readonly ScalingTranslation Identity;
+		public static readonly ScalingTranslation Identity = new ScalingTranslation(Scaling.Identity);
 
 		private Scaling scaling;
 		private Vector offset;
@@ -71,6 +71,20 @@ namespace TorraNor.Drawing
 		{
 			this.scaling = scaling;
 			this.offset = offset;
+		}
+
+		/// <summary>
+		/// Creates a <b>ScalingTranslation</b> that maps one rectangle onto another.
+		/// </summary>
+		/// <param name="from">The rectangle to map.</param>
+		/// <param name="to">The rectangle <paramref name="from"/> is mapped onto.</param>
+		/// <remarks>A zero width or height of <paramref name="from"/> gives a scale of 1 along that axis.</remarks>
+		public ScalingTranslation(RectangleF from, RectangleF to)
+		{
+			this.scaling = new Scaling(
+				from.Width == 0 ? 1f : to.Width / from.Width,
+				from.Height == 0 ? 1f : to.Height / from.Height);
+			this.offset = (Vector)to.Location - (Vector)from.Location * scaling;
 		}
 
 		/// <summary>

@@ -16,15 +16,15 @@ namespace TorraNor.Drawing.Design
 		{
 			get
 			{
-				return (allowedOperations & (DesignerOperations.ResizableInX
-					| DesignerOperations.ResizableInY)) != 0;
+				return (allowedOperations & (DesignerOperations.HorizontalSize
+					| DesignerOperations.VerticalSize)) != 0;
 			}
 		}
 		public bool MoveAllowed
 		{
 			get
 			{
-				return (allowedOperations & DesignerOperations.Movable) != 0;
+				return (allowedOperations & DesignerOperations.Move) != 0;
 			}
 		}
 

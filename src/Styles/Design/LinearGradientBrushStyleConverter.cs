@@ -13,7 +13,7 @@ namespace TorraNor.Drawing.Styles.Design {
 			object[] paramValues;
 			if (style.Bounds == LinearGradientBrushStyle.DefaultBounds &&
 				!style.ShouldSerializeBoundsType()) {
-				if (style.GradientType == GradientType.Standard) {
+				if (style.GradientType == GradientType.TwoColor) {
 					paramTypes = new Type[0];
 					paramValues = new object[0];
 				} else {

@@ -36,7 +36,7 @@ namespace TorraNor.Drawing
 				return MaxShear * (shear < 0 ? -1 : 1);
 			}
 		}
-		public static readonly Transformation Identity = new Transformation();
+		public static readonly Transformation Identity = new Transformation(Scaling.Identity);
 
 		private Scaling scaling;
 		private float shear;
@@ -58,7 +58,7 @@ namespace TorraNor.Drawing
 		public bool IsTranslated { get { return !offset.IsEmpty; } }
 
 		public Vector Offset { get { return offset; } set { offset = value; } }
-		public Scaling Scaling { get { return scaling; } }
+		public Scaling Scaling { get { return scaling; } set { scaling = new Scaling(SafeScale(value.X), SafeScale(value.Y)); } }
 		public float Shearing
 		{
 			get { return shear; }
@@ -129,6 +129,39 @@ namespace TorraNor.Drawing
 		public void Scale(Scaling scaling, Vector scaleReference, Vector reference)
 		{
 			Multiply(ScalingTranslation.FromScalingReference(scaling, scaleReference), reference);
+		}
+
+		// Post-multiplies GetMatrix(reference) by matrix and splits the product back into
+		// scaling, shear, rotation and offset for the same reference point.
+		public void Multiply(FMatrix matrix, Vector reference)
+		{
+			FMatrix product = GetMatrix(reference) * matrix;
+			Vector xBasis = product.XBasis;
+			Vector yBasis = product.YBasis;
+
+			// Unit vector of the new x axis; a zero x axis keeps the current rotation.
+			double length = xBasis.Length;
+			double cos = length == 0 ? Math.Cos(angle * Math.PI / 180) : xBasis.X / length;
+			double sin = length == 0 ? Math.Sin(angle * Math.PI / 180) : xBasis.Y / length;
+
+			// (sx, sy, a) and (-sx, -sy, a + 180) give the same matrix. Keep the sign of the x scaling,
+			// unless matrix mirrors: then take the rotation closest to the current one.
+			double degrees = Math.Atan2(sin, cos) * 180 / Math.PI;
+			bool flip = matrix.M11 * matrix.M22 < matrix.M12 * matrix.M21
+				? Math.Abs(Math.IEEERemainder(degrees + 180 - angle, 360)) < Math.Abs(Math.IEEERemainder(degrees - angle, 360))
+				: scaling.X < 0;
+			if (flip)
+			{
+				cos = -cos;
+				sin = -sin;
+				degrees += 180;
+			}
+
+			double scaleY = SafeScale(yBasis.Y * cos - yBasis.X * sin);
+			scaling = new Scaling(SafeScale(xBasis.X * cos + xBasis.Y * sin), scaleY);
+			shear = (float)SafeShear((yBasis.X * cos + yBasis.Y * sin) / scaleY);
+			angle = (float)(angle + Math.IEEERemainder(degrees - angle, 360));
+			offset = product.TransformPoint(reference) - reference;
 		}
 
 		public override string ToString()

@@ -68,6 +68,42 @@ namespace TorraNor.Drawing
 			set { location = value; }
 		}
 
+		// Recomputes Location from the bounds for the corner/center types; Absolute and Relative keep theirs.
+		internal void UpdateLocation(System.Drawing.RectangleF bounds)
+		{
+			float x = 0.5f, y = 0.5f;
+			switch (type)
+			{
+				case TransformationReferenceType.Absolute:
+				case TransformationReferenceType.Relative:
+					return;
+				case TransformationReferenceType.LeftTop:
+				case TransformationReferenceType.LeftCenter:
+				case TransformationReferenceType.LeftBottom:
+					x = 0f;
+					break;
+				case TransformationReferenceType.RightTop:
+				case TransformationReferenceType.RightCenter:
+				case TransformationReferenceType.RightBottom:
+					x = 1f;
+					break;
+			}
+			switch (type)
+			{
+				case TransformationReferenceType.LeftTop:
+				case TransformationReferenceType.CenterTop:
+				case TransformationReferenceType.RightTop:
+					y = 0f;
+					break;
+				case TransformationReferenceType.LeftBottom:
+				case TransformationReferenceType.CenterBottom:
+				case TransformationReferenceType.RightBottom:
+					y = 1f;
+					break;
+			}
+			location = new Vector(bounds.X + bounds.Width * x, bounds.Y + bounds.Height * y);
+		}
+
 #region <<<<<IDescriptor implementation>>>>>
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		TypeConverter ICustomTypeDescriptor.GetConverter()

@@ -639,7 +639,7 @@ namespace TorraNor.Drawing.Design.States
 			{
 				if (d.SelectionService.GetComponentSelected(hitElement))
 					moveAllowed = (ElementDesigner.AllowedOperations(hitElement)
-						& OperationFlags.Move) != OperationFlags.None;
+						& DesignerOperations.Move) != DesignerOperations.None;
 				else
 					cursor = RootDesignerView.SelectCursor;
 			}

@@ -74,7 +74,7 @@ namespace TorraNor.Drawing.Design.States
 			base.RestoreProperties (e, index);
 			e.Bounds = (RectangleF) d.OriginalBounds[index];
 			e.TransformationReference =
-				(Reference) d.OriginalReferences[index];
+				(TransformationReference) d.OriginalReferences[index];
 		}
 
 		// Compute new bounds from a grab handle, aware of restrictions

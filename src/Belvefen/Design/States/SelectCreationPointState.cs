@@ -2,8 +2,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel.Design;
 using TorraNor.Drawing.CommandBarAddIn;
-using TorraNor.Drawing.Design.Attachments;
-using TorraNor.Drawing.Design.Elements;
 
 namespace TorraNor.Drawing.Design.States
 {

@@ -20,6 +20,13 @@ namespace TorraNor.Drawing.Styles {
 	[TypeConverter(typeof(RenderStyleConverter))]
 	public partial class RenderStyle : SubStyle {
 		/// <summary>
+		/// Create a RenderStyle with no values set.
+		/// </summary>
+		public RenderStyle() {
+			data = new Data();
+		}
+
+		/// <summary>
 		/// Create a RenderStyle with the given smoothing mode.
 		/// </summary>
 		/// <param name="smoothingMode">The smoothing mode.</param>

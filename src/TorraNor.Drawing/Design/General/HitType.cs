@@ -9,5 +9,7 @@ namespace TorraNor.Drawing.Design
 		ShearAdornment,
 		Element,
 		Vertex,
+		HandlePoint = Vertex, // the vertex hit of a PointAdornment
+		HotSpot,
 	}
 }

@@ -5,5 +5,6 @@ namespace TorraNor.Drawing.Design
 		Center,
 		PrimarySelection,
 		Absolute,
+		Element,
 	}
 }

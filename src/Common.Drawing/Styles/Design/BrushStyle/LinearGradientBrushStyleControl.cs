@@ -236,7 +236,7 @@ namespace TorraNor.Drawing.Styles.Design.BrushStyleEditing
             this.gradientTypeBox.ProvideDefault = true;
             this.gradientTypeBox.Size = new System.Drawing.Size(160, 23);
             this.gradientTypeBox.TabIndex = 1;
-            this.gradientTypeBox.DrawSample += new TorraNor.Drawing.Styles.Design.BrushStyleEditing.DrawSampleEventHandler(this.gradientTypeBox_DrawSample);
+            this.gradientTypeBox.DrawSample += new TorraNor.Drawing.Styles.Design.DrawSampleEventHandler(this.gradientTypeBox_DrawSample);
             this.gradientTypeBox.SelectedIndexChanged += new System.EventHandler(this.gradientTypeBox_SelectedIndexChanged);
             // 
             // gradientTypeLabel
@@ -278,7 +278,7 @@ namespace TorraNor.Drawing.Styles.Design.BrushStyleEditing
             this.angleBox.Size = new System.Drawing.Size(120, 23);
             this.angleBox.TabIndex = 16;
             this.angleBox.Text = "0";
-            this.angleBox.DrawSample += new TorraNor.Drawing.Styles.Design.BrushStyleEditing.DrawSampleEventHandler(this.angleBox_DrawSample);
+            this.angleBox.DrawSample += new TorraNor.Drawing.Styles.Design.DrawSampleEventHandler(this.angleBox_DrawSample);
             this.angleBox.Validating += new System.ComponentModel.CancelEventHandler(this.angleBox_Validating);
             this.angleBox.SelectedIndexChanged += new System.EventHandler(this.angleBox_SelectedIndexChanged);
             // 
@@ -292,7 +292,7 @@ namespace TorraNor.Drawing.Styles.Design.BrushStyleEditing
             this.wrapModeBox.SampleNoHighlight = true;
             this.wrapModeBox.Size = new System.Drawing.Size(160, 23);
             this.wrapModeBox.TabIndex = 36;
-            this.wrapModeBox.DrawSample += new TorraNor.Drawing.Styles.Design.BrushStyleEditing.DrawSampleEventHandler(this.wrapModeBox_DrawSample);
+            this.wrapModeBox.DrawSample += new TorraNor.Drawing.Styles.Design.DrawSampleEventHandler(this.wrapModeBox_DrawSample);
             this.wrapModeBox.SelectedIndexChanged += new System.EventHandler(this.wrapModeBox_SelectedIndexChanged);
             // 
             // wrapModeLabel
@@ -442,7 +442,7 @@ namespace TorraNor.Drawing.Styles.Design.BrushStyleEditing
             this.focusBox.Size = new System.Drawing.Size(120, 23);
             this.focusBox.TabIndex = 20;
             this.focusBox.Text = "0";
-            this.focusBox.DrawSample += new TorraNor.Drawing.Styles.Design.BrushStyleEditing.DrawSampleEventHandler(this.focusBox_DrawSample);
+            this.focusBox.DrawSample += new TorraNor.Drawing.Styles.Design.DrawSampleEventHandler(this.focusBox_DrawSample);
             this.focusBox.Validating += new System.ComponentModel.CancelEventHandler(this.focusBox_Validating);
             this.focusBox.SelectedIndexChanged += new System.EventHandler(this.focusBox_SelectedIndexChanged);
             // 
@@ -477,7 +477,7 @@ namespace TorraNor.Drawing.Styles.Design.BrushStyleEditing
             this.focusScaleBox.Size = new System.Drawing.Size(120, 23);
             this.focusScaleBox.TabIndex = 23;
             this.focusScaleBox.Text = "0";
-            this.focusScaleBox.DrawSample += new TorraNor.Drawing.Styles.Design.BrushStyleEditing.DrawSampleEventHandler(this.focusScaleBox_DrawSample);
+            this.focusScaleBox.DrawSample += new TorraNor.Drawing.Styles.Design.DrawSampleEventHandler(this.focusScaleBox_DrawSample);
             this.focusScaleBox.Validating += new System.ComponentModel.CancelEventHandler(this.focusScaleBox_Validating);
             this.focusScaleBox.SelectedIndexChanged += new System.EventHandler(this.focusScaleBox_SelectedIndexChanged);
             // 

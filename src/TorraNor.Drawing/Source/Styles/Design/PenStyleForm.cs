@@ -1056,6 +1056,29 @@ namespace TorraNor.Drawing.Styles.Design
       this.UpdateControls();
     }
 
+    private void dashPatternButton_Click(object sender, EventArgs e)
+    {
+      float[] pattern = this.newValue.DashPattern;
+      var segments = new DashSegment[(pattern.Length + 1) / 2];
+      for (int i = 0; i < segments.Length; i++)
+      {
+        float dash = pattern[2 * i];
+        float space = 2 * i + 1 < pattern.Length ? pattern[2 * i + 1] : dash;
+        segments[i] = new DashSegment(dash, space);
+      }
+      using (var form = new DashPatternForm())
+      {
+        form.DashPattern = segments;
+        DialogResult result = EditorService.ShowDialog(form);
+        if (result != DialogResult.OK)
+        {
+          return;
+        }
+        this.newValue.DashPattern = SegmentsToFloats(form.DashPattern);
+        this.UpdateControls();
+      }
+    }
+
     private CustomCap EditCustomCap(CustomCap cap)
     {
       using (var form = new CustomCapForm())

@@ -5,7 +5,6 @@ using PointF = System.Drawing.PointF;
 using System.Drawing;
 using System.Drawing.Design;
 
-using TorraNor.Drawing.Design.History;
 using System.ComponentModel;
 
 namespace TorraNor.Drawing.Design.States
