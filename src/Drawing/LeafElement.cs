@@ -1,4 +1,3 @@
-using System;
 using System.Drawing;
 
 namespace TorraNor.Drawing
@@ -169,6 +168,13 @@ namespace TorraNor.Drawing
 		internal override bool HitTestCore(Point point, bool skipDisabled, out Element hitElement)
 		{
 			hitElement = null;
+
+			// an Element inside a hidden Composite is not displayed either
+			for (Composite ancestor = parent; ancestor != null; ancestor = ancestor.Parent)
+			{
+				if (!ancestor.Visible)
+					return false;
+			}
 
 			if (!flags.Visible || !HitTestLeaf(point))
 				return false;

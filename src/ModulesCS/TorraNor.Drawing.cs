@@ -99,7 +99,7 @@ namespace TorraNor.Drawing {
         public static readonly ElementFlags DefaultComposite = new ElementFlags(Flags.DefaultComposite);
         public static readonly ElementFlags Empty = new ElementFlags(Flags.Empty);
         internal static readonly ElementFlags DisableErase = new ElementFlags(Flags.DisableErase);
-        internal static readonly ElementFlags ForcePruneDraw = new ElementFlags(Flags.Prune | Flags.Draw);
+        internal static readonly ElementFlags ForcePruneDraw = new ElementFlags(Flags.ChildPrune | Flags.ChildDraw);
 
         private Flags flags;
 

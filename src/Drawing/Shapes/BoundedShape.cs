@@ -1,4 +1,3 @@
-using System;
 using System.Drawing;
 
 using TorraNor.Drawing.Styles;

@@ -957,8 +957,8 @@ namespace TorraNor.Drawing.Styles {
     private RectangleF  bounds;
     private float       angle;
     private Data        data;
-    private Color       startColor;
-    private Color       endColor;
+    private Color       startColor = DefaultStartColor;
+    private Color       endColor = DefaultEndColor;
     private BlendFactorCollection blendFactors;
     private GradientColorCollection gradientColors;
     private float       focus;
