@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 
@@ -8,8 +7,7 @@ using TorraNor.Drawing;
 namespace TorraNor.Drawing.Design
 {
 	/// <summary>
-	/// Designer of <see cref="MultiPointShape"/> elements. The shape is defined by its Points alone:
-	/// Location and Size follow from them and are not serialized.
+	/// Designer of <see cref="MultiPointShape"/> elements.
 	/// </summary>
 	public class MultiPointShapeDesigner : ElementDesigner
 	{
@@ -37,57 +35,6 @@ namespace TorraNor.Drawing.Design
 			{
 				return verbs;
 			}
-		}
-
-		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-		public override Vector Location
-		{
-			get
-			{
-				return Shape.Location;
-			}
-			set
-			{
-				Vector oldValue = Shape.Location;
-				if (oldValue == value)
-					return;
-
-				RaiseComponentChanging();
-				Shape.Location = value;
-				RaiseComponentChanged("Points");
-				RaiseComponentChanged("Location", oldValue, value);
-			}
-		}
-
-		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-		public FSize Size
-		{
-			get
-			{
-				return Shape.Size;
-			}
-			set
-			{
-				if (Shape.Size == value)
-					return;
-
-				RaiseComponentChanging();
-				Shape.Size = value;
-				RaiseComponentChanged("Points");
-			}
-		}
-
-		protected override void PreFilterProperties(IDictionary properties)
-		{
-			base.PreFilterProperties(properties);
-
-			Type t = typeof(MultiPointShapeDesigner);
-			properties["Location"] = TypeDescriptor.CreateProperty(t,
-				(PropertyDescriptor) properties["Location"],
-				DesignerSerializationVisibilityAttribute.Hidden);
-			properties["Size"] = TypeDescriptor.CreateProperty(t,
-				(PropertyDescriptor) properties["Size"],
-				DesignerSerializationVisibilityAttribute.Hidden);
 		}
 
 		/// <summary>

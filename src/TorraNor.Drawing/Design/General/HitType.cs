@@ -10,6 +10,6 @@ namespace TorraNor.Drawing.Design
 		Element,
 		Vertex,
 		HandlePoint = Vertex, // the vertex hit of a PointAdornment
-		HotSpot,
+		HotSpot = SelectionFrame, // the frame of a selected element
 	}
 }
