@@ -30,7 +30,7 @@ namespace TorraNor.Drawing.Properties {
 		public override void Dispose() {
 			if (control != null)
 				((Picture) Parent).UnhookControl(control);
-			control = null;
+			Control = null;
 			mouseOverElement = null;
 		}
 
@@ -51,7 +51,17 @@ namespace TorraNor.Drawing.Properties {
 		/// Gets the <see cref="Control"/>.
 		/// </summary>
 		//*/
-		public Control Control { get { return control; } set { control = value; } }
+		public Control Control {
+			get { return control; }
+			set {
+				// the Display's timer updates a Picture while it is shown on a control
+				if (control == null && value != null)
+					Display.IncrementActivePictureCount();
+				else if (control != null && value == null)
+					Display.DecrementActivePictureCount();
+				control = value;
+			}
+		}
 		
 		private Control control;
 		

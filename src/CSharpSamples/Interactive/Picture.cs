@@ -517,7 +517,6 @@ namespace TorraNor.Drawing
 
 				// we need a TopBufferProperty for any Picture connected to a control.
 				GetOrInsertProperty(TopBufferProperty.Key);
-				Display.IncrementActivePictureCount();
 
 				// control updated
 				Changed(ChangeType.Shape);
@@ -565,7 +564,6 @@ namespace TorraNor.Drawing
 			control.MouseUp -= new MouseEventHandler(ControlMouseUp);
 			control.Click -= new EventHandler(ControlClick);
 			control.Disposed -= new EventHandler(ControlDisposed);
-			Display.DecrementActivePictureCount();
 
 			// remove from update list, if it is in it
 			if (this.flags.InDisplayUpdateList)

@@ -518,7 +518,7 @@ namespace TorraNor.Drawing.Styles {
     }
 
     public override SubStyle Clone() {
-      LinearGradientBrushStyle s = new LinearGradientBrushStyle(this.Bounds, this.BoundsType, this.GradientType);
+      LinearGradientBrushStyle s = new LinearGradientBrushStyle(this.GradientType) { bounds = this.bounds, BoundsType = this.BoundsType };
 
       if (this.AngleIsSet) {
         s.Angle          = this.Angle;
@@ -567,7 +567,8 @@ namespace TorraNor.Drawing.Styles {
       if (linearBrush == null)
         return (BrushStyle)this.Clone();
 
-      LinearGradientBrushStyle u = new LinearGradientBrushStyle(this.Bounds, this.BoundsType, this.GradientType);
+      LinearGradientBrushStyle source = this.bounds == DefaultBounds ? linearBrush : this;
+      LinearGradientBrushStyle u = new LinearGradientBrushStyle(source.GradientType) { bounds = source.bounds, BoundsType = source.BoundsType };
 
       if (this.AngleIsSet) {
         u.Angle = this.Angle;

@@ -403,7 +403,7 @@ namespace TorraNor.Drawing.Styles {
                 return;
             }
             if (value.Parent != null)
-                value = value.Clone();
+                field = value = value.Clone();
             value.Parent = this;
             CapChanged();
         }
@@ -752,6 +752,7 @@ namespace TorraNor.Drawing.Styles {
         void PropertyChanged(Properties property) {
             switch(property) {
                 case Properties.Width:
+                case Properties.TransformWidth:
                 case Properties.Alignment:
                     OnChanged(ChangeType.Shape);
                     break;

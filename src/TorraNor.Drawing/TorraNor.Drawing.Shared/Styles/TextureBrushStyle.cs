@@ -60,6 +60,7 @@ namespace TorraNor.Drawing.Styles {
 	}
 	opacity = value;
 	ImageChanged();
+	OnChanged(ChangeType.Display);
       }
     }
     public override bool OpacityIsSet {

@@ -1146,7 +1146,7 @@ namespace TorraNor.Drawing.Styles.Design.BrushStyleEditing
 			}
 			newValue.ScaleableAngle = this.scaleableAngleBox.Checked;
 
-			newValue.BoundsType = (BrushBoundsType)this.boundsTypeBox.Value;
+			newValue.BoundsType = (BrushBoundsType)(this.boundsTypeBox.Value ?? newValue.BoundsType);
 
             if (this.focusBox.Text == Strings.DefaultString)
                 newValue.ResetFocus();

@@ -844,7 +844,7 @@ namespace TorraNor.Drawing.Styles.Design
       DialogResult result = PenStyleForm.brushStyleForm.EditValue(this.Provider, this.newValue.BrushStyle);
       if (result == DialogResult.OK)
       {
-        this.newValue.BrushStyle = PenStyleForm.brushStyleForm.NewValue;
+        this.newValue.BrushStyle = (BrushStyle)PenStyleForm.brushStyleForm.NewValue.Clone();
         UpdateControls();
       }
     }

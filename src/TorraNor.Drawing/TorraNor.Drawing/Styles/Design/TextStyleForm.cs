@@ -744,7 +744,7 @@ namespace TorraNor.Drawing.Styles.Design
       DialogResult dialogResult = brushStyleForm.EditValue(Provider, newValue.BrushStyle);
       if (dialogResult == DialogResult.OK)
       {
-        newValue.BrushStyle = brushStyleForm.NewValue;
+        newValue.BrushStyle = (BrushStyle)brushStyleForm.NewValue.Clone();
         UpdateControls();
       }
     }

@@ -770,7 +770,8 @@ namespace TorraNor.Drawing.Design
 			int top = CoordMath.Round(r.Y);
 			int width = CoordMath.Round(r.Width);
 			int height = CoordMath.Round(r.Height);
-			designer.DTE.StatusBar.SetXYWidthHeight(left, top, width, height);
+			if (designer.DTE != null)
+				designer.DTE.StatusBar.SetXYWidthHeight(left, top, width, height);
 		}
 
 		private void AddAdornment(Adornment a, DrawEventArgs e)
