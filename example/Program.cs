@@ -18,6 +18,11 @@ namespace TorraNor.Drawing.Example
 		static void Main(string[] args)
 		{
 			Application.EnableVisualStyles();
+			if (args.Length > 0 && args[0] == "design")
+			{
+				Application.Run(new DesignHost());
+				return;
+			}
 			Form form = new Form();
 			form.Text = "TorraNor.Drawing";
 			form.ClientSize = new Size(640, 480);
