@@ -957,12 +957,12 @@ namespace TorraNor.Drawing.Styles {
 
     private RectangleF  bounds;
     private float       angle;
-    private Data        data;
+    private Data        data = new Data(DefaultGradientType, DefaultBoundsType, DefaultWrapMode, false, true);
     private Color       startColor = DefaultStartColor;
     private Color       endColor = DefaultEndColor;
     private BlendFactorCollection blendFactors;
     private GradientColorCollection gradientColors;
-    private float       focus;
-    private float       focusScale;
+    private float       focus = DefaultFocus;
+    private float       focusScale = DefaultFocusScale;
   }
 }

@@ -13,13 +13,9 @@ namespace TorraNor.Drawing.Styles.Design {
 			object[] paramValues;
 			if (style.Bounds == LinearGradientBrushStyle.DefaultBounds &&
 				!style.ShouldSerializeBoundsType()) {
-				if (style.GradientType == GradientType.TwoColor) {
-					paramTypes = new Type[0];
-					paramValues = new object[0];
-				} else {
-					paramTypes = new Type[]{typeof(GradientType)};
-					paramValues = new object[]{style.GradientType};
-				}
+				// LinearGradientBrushStyle() is internal: TwoColor is written as well.
+				paramTypes = new Type[]{typeof(GradientType)};
+				paramValues = new object[]{style.GradientType};
 			} else {
 				Type singleType = typeof(float);
 				paramTypes = 

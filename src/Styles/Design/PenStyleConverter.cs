@@ -35,6 +35,7 @@ namespace TorraNor.Drawing.Styles.Design {
 
 			bool isDefault = true;
 			if (style.WidthIsSet ||
+				style.TransformWidthIsSet ||
 				style.AlignmentIsSet ||
 				style.DashStyleIsSet ||
 				style.DashPatternIsSet ||

@@ -37,7 +37,8 @@ namespace TorraNor.Drawing.Styles.Design
 				signature = new Type[] {arg.GetType()};
 			}
 			bool isComplete = true;
-			if (ts.SizeIsSet || ts.AlignmentIsSet || ts.FaceNameIsSet)
+			if (ts.SizeIsSet || ts.AlignmentIsSet || ts.FaceNameIsSet || ts.FontStyle != System.Drawing.FontStyle.Regular ||
+				ts.LeftPaddingIsSet || ts.TopPaddingIsSet || ts.RightPaddingIsSet || ts.BottomPaddingIsSet || ts.RenderingHintIsSet)
 			{
 				isComplete = false;
 			}

@@ -36,5 +36,16 @@ namespace TorraNor.Drawing.Styles.Design
 				return (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
 			}
 		}
+
+		/// <summary>
+		/// Starts each showing with no DialogResult, so that a reused dialog closed by its window
+		/// reports Cancel (Mono's ShowDialog keeps the result of the last showing).
+		/// </summary>
+		protected override void OnVisibleChanged(EventArgs e)
+		{
+			if (Visible)
+				DialogResult = DialogResult.None;
+			base.OnVisibleChanged(e);
+		}
 	}
 }
