@@ -9,7 +9,7 @@ using TorraNor.Drawing.Styles.Design;
 namespace TorraNor.Drawing.Styles {
   [TypeConverter(typeof(LinearGradientBrushStyleConverter))]
   public sealed class LinearGradientBrushStyle : BrushStyle {
-    internal LinearGradientBrushStyle() {
+    public LinearGradientBrushStyle() {
     }
 
     public LinearGradientBrushStyle(GradientType gradientType) : this() {

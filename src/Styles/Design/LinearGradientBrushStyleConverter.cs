@@ -13,9 +13,13 @@ namespace TorraNor.Drawing.Styles.Design {
 			object[] paramValues;
 			if (style.Bounds == LinearGradientBrushStyle.DefaultBounds &&
 				!style.ShouldSerializeBoundsType()) {
-				// LinearGradientBrushStyle() is internal: TwoColor is written as well.
-				paramTypes = new Type[]{typeof(GradientType)};
-				paramValues = new object[]{style.GradientType};
+				if (style.GradientType == GradientType.TwoColor) {
+					paramTypes = new Type[0];
+					paramValues = new object[0];
+				} else {
+					paramTypes = new Type[]{typeof(GradientType)};
+					paramValues = new object[]{style.GradientType};
+				}
 			} else {
 				Type singleType = typeof(float);
 				paramTypes = 
