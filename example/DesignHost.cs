@@ -1,13 +1,17 @@
 // A stand-in for Visual Studio's forms designer host: a DesignSurface loading a Picture as its
 // root component (so that RootDesigner and its view fill the form), with the services Visual Studio
-// gives (toolbox, menu commands, designer events), a property grid on the selection, a menu of the
-// standard commands, and a tool strip standing in for Visual Studio's command bar, which calls the
-// add-in's Connect. Not part of the library; it plays the host's part and no more.
+// gives (toolbox, menu commands, designer events, component names, designer serialization for the
+// clipboard, a selection service that behaves as Visual Studio's), a property grid on the selection,
+// a menu of the standard commands with Visual Studio's keys, and a tool strip standing in for Visual
+// Studio's command bar, which calls the add-in's Connect. Not part of the library; it plays the
+// host's part and no more.
 
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.Design;
+using System.ComponentModel.Design.Serialization;
 using System.Drawing;
 using System.Drawing.Design;
 using System.Linq;
@@ -50,6 +54,7 @@ namespace TorraNor.Drawing.Example
 		readonly MenuStrip menu = new MenuStrip();
 		readonly ToolStrip commandBar = new ToolStrip();
 		readonly ToolStripComboBox zoomBox = new ToolStripComboBox();
+		readonly Dictionary<Keys, CommandID> shortcuts = new Dictionary<Keys, CommandID>();
 		bool updatingToolbox;
 
 		/// <summary>
@@ -62,8 +67,15 @@ namespace TorraNor.Drawing.Example
 
 			surface = manager.CreateDesignSurface(services);
 			services.AddService(typeof(IToolboxService), toolbox);
+			services.AddService(typeof(INameCreationService), new NameCreationService());
+			services.AddService(typeof(IDesignerSerializationService), new DesignerSerializationService());
 			menuCommands = new MenuCommandService(surface);
 			services.AddService(typeof(IMenuCommandService), menuCommands);
+			// The surface's selection service, made to behave as Visual Studio's (see SelectionService).
+			IServiceContainer surfaceServices = (IServiceContainer)surface.GetService(typeof(IServiceContainer));
+			ISelectionService selection = (ISelectionService)surfaceServices.GetService(typeof(ISelectionService));
+			surfaceServices.RemoveService(typeof(ISelectionService));
+			surfaceServices.AddService(typeof(ISelectionService), new SelectionService(selection, DesignerHost));
 			surface.BeginLoad(typeof(Picture));
 			manager.ActiveDesignSurface = surface;
 
@@ -269,11 +281,11 @@ namespace TorraNor.Drawing.Example
 		void BuildMenu()
 		{
 			ToolStripMenuItem edit = new ToolStripMenuItem("Edit");
-			AddMenuCommand(edit, "Select All", StandardCommands.SelectAll);
-			AddMenuCommand(edit, "Cut", StandardCommands.Cut);
-			AddMenuCommand(edit, "Copy", StandardCommands.Copy);
-			AddMenuCommand(edit, "Paste", StandardCommands.Paste);
-			AddMenuCommand(edit, "Delete", StandardCommands.Delete);
+			AddMenuCommand(edit, "Select All", StandardCommands.SelectAll, Keys.Control | Keys.A);
+			AddMenuCommand(edit, "Cut", StandardCommands.Cut, Keys.Control | Keys.X);
+			AddMenuCommand(edit, "Copy", StandardCommands.Copy, Keys.Control | Keys.C);
+			AddMenuCommand(edit, "Paste", StandardCommands.Paste, Keys.Control | Keys.V);
+			AddMenuCommand(edit, "Delete", StandardCommands.Delete, Keys.Delete);
 			ToolStripMenuItem format = new ToolStripMenuItem("Format");
 			AddMenuCommand(format, "Bring to Front", StandardCommands.BringToFront);
 			AddMenuCommand(format, "Bring Forward", StandardCommands.BringForward);
@@ -286,9 +298,14 @@ namespace TorraNor.Drawing.Example
 			menu.Items.AddRange(new ToolStripItem[] { edit, format, view });
 		}
 
-		void AddMenuCommand(ToolStripMenuItem parent, string text, CommandID id)
+		void AddMenuCommand(ToolStripMenuItem parent, string text, CommandID id, Keys shortcut = Keys.None)
 		{
 			ToolStripMenuItem item = new ToolStripMenuItem(text);
+			if (shortcut != Keys.None)
+			{
+				shortcuts[shortcut] = id;
+				item.ShortcutKeyDisplayString = TypeDescriptor.GetConverter(typeof(Keys)).ConvertToString(shortcut);
+			}
 			item.Click += delegate { menuCommands.GlobalInvoke(id); };
 			parent.DropDownItems.Add(item);
 			// Like Visual Studio, the menu asks a command for its OleStatus, which updates it.
@@ -299,6 +316,25 @@ namespace TorraNor.Drawing.Example
 				item.Enabled = status != 0 && command.Enabled;
 				item.Checked = status != 0 && command.Checked;
 			};
+		}
+
+		/// <summary>
+		/// Like Visual Studio, sends a key bound to a standard command (Delete, Ctrl+X, ...) pressed in
+		/// the designer view to the designer's command when that is enabled; otherwise the view gets it.
+		/// </summary>
+		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+		{
+			CommandID id;
+			if (View.ContainsFocus && shortcuts.TryGetValue(keyData, out id))
+			{
+				MenuCommand command = menuCommands.FindCommand(id);
+				if (command != null && command.OleStatus != 0 && command.Enabled)
+				{
+					command.Invoke();
+					return true;
+				}
+			}
+			return base.ProcessCmdKey(ref msg, keyData);
 		}
 
 		void BuildCommandBar()

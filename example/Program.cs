@@ -17,8 +17,16 @@ namespace TorraNor.Drawing.Example
 		[STAThread]
 		static void Main(string[] args)
 		{
+			bool design = args.Length > 0 && args[0] == "design";
+			if (design)
+			{
+				// Windows hands a drop to a window of the same program before DoDragDrop returns,
+				// as the designer's drag to move expects; Mono's X11 drag and drop does so only
+				// when Xlib runs synchronously.
+				Environment.SetEnvironmentVariable("MONO_XSYNC", "1");
+			}
 			Application.EnableVisualStyles();
-			if (args.Length > 0 && args[0] == "design")
+			if (design)
 			{
 				Application.Run(new DesignHost());
 				return;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Drawing;
@@ -11,6 +12,7 @@ using Xunit;
 
 using TorraNor.Drawing.CommandBarAddIn;
 using TorraNor.Drawing.Design;
+using TorraNor.Drawing.Design.States;
 using TorraNor.Drawing.Example;
 
 namespace TorraNor.Drawing.Tests
@@ -24,12 +26,23 @@ namespace TorraNor.Drawing.Tests
 	{
 		public readonly DesignHost Host = new DesignHost();
 
+		/// <summary>The ComponentChanged events the host raised.</summary>
+		public readonly List<ComponentChangedEventArgs> Changes = new List<ComponentChangedEventArgs>();
+
 		public Designer()
 		{
 			Host.StartPosition = FormStartPosition.Manual;
 			Host.Location = new Point(0, 0);
 			Host.Show();
 			Application.DoEvents();
+			((IComponentChangeService)Host.Surface.GetService(typeof(IComponentChangeService))).ComponentChanged +=
+				delegate(object sender, ComponentChangedEventArgs e) { Changes.Add(e); };
+		}
+
+		/// <summary>Whether a ComponentChanged event named the member of the component.</summary>
+		public bool Changed(object component, string member)
+		{
+			return Changes.Any(e => e.Component == component && e.Member != null && e.Member.Name == member);
 		}
 
 		public RootDesigner Root
@@ -103,10 +116,54 @@ namespace TorraNor.Drawing.Tests
 			Up(x2, y2);
 		}
 
+		/// <summary>Presses a key in the view; as in the message loop, the form may take it as a command first.</summary>
 		public void Key(Keys key)
 		{
+			Idle();
+			Message message = Message.Create(View.Handle, 0x100, (IntPtr)key, IntPtr.Zero);
+			if (View.PreProcessMessage(ref message))
+				return;
 			Send("OnKeyDown", new KeyEventArgs(key));
 			Send("OnKeyUp", new KeyEventArgs(key));
+		}
+
+		/// <summary>
+		/// Drags the selection (a move, or with Ctrl a copy) as Windows' drag and drop runs the view's
+		/// DoDragDrop: the drag enters, moves over and drops on the view before DoDragDrop returns.
+		/// Mono's own drag loop, idle without a real mouse, does it.
+		/// </summary>
+		public void DragDrop(float x1, float y1, float x2, float y2, bool ctrl = false)
+		{
+			bool dropped = false;
+			EventHandler drop = null;
+			drop = delegate
+			{
+				if (dropped || !(Root.CurrentState is MoveState))
+					return;
+				dropped = true;
+				Application.Idle -= drop;
+				DataObject data = new DataObject(Root);
+				DragDropEffects effect = DragDropEffects.None;
+				for (int i = 0; i <= 5; i++)
+				{
+					Point p = View.PointToScreen(Device(x1 + (x2 - x1) * Math.Min(i, 4) / 4, y1 + (y2 - y1) * Math.Min(i, 4) / 4));
+					DragEventArgs e = new DragEventArgs(data, ctrl ? 9 : 1, p.X, p.Y, DragDropEffects.Copy | DragDropEffects.Move, effect);
+					Send(i == 0 ? "OnDragEnter" : i < 5 ? "OnDragOver" : "OnDragDrop", e);
+					effect = e.Effect;
+				}
+				// Mono's drag loop waits for the real mouse button to come up; end it as that would.
+				object dnd = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11")
+					.GetField("Dnd", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+				dnd.GetType().GetField("tracking", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(dnd, false);
+				View.BeginInvoke(new MethodInvoker(delegate { }));
+			};
+			Down(x1, y1);
+			Point start = Device(x1, y1);
+			Send("OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, start.X + 5, start.Y + 5, 0));
+			Application.Idle += drop;
+			Application.RaiseIdle(EventArgs.Empty);
+			Application.Idle -= drop;
+			Assert.True(dropped, "the drag started");
 		}
 
 		/// <summary>Invokes a standard menu command as the host's menu does.</summary>
@@ -252,8 +309,10 @@ namespace TorraNor.Drawing.Tests
 				Assert.Equal(Cursors.SizeNWSE, d.Cursor);
 				d.Move(150, 100, MouseButtons.None);
 				Assert.Equal(Cursors.SizeNS, d.Cursor);
-				d.Move(150, 150, MouseButtons.None);
+				d.Move(130, 170, MouseButtons.None);
 				Assert.Same(RootDesignerView.DefaultCursor, d.Cursor);
+				d.Move(150, 150, MouseButtons.None);
+				Assert.Same(RootDesignerView.RotateCursor, d.Cursor);
 				d.Tool("Ellipse");
 				d.Move(400, 400, MouseButtons.None);
 				Assert.Equal(Cursors.Cross, d.Cursor);
@@ -403,6 +462,251 @@ namespace TorraNor.Drawing.Tests
 			connect.Exec(Connect.ProgID + ".ZoomBox", vsCommandExecOption.vsCommandExecOptionDoDefault, ref varIn, ref varOut, ref handled);
 			Assert.True(handled);
 			Assert.Equal("42.00%", varOut);
+		}
+
+		// D3: select and edit
+
+		static Element[] Boxes(Designer d, string tool, params RectangleF[] boxes)
+		{
+			foreach (RectangleF r in boxes)
+			{
+				d.Tool(tool);
+				d.Drag(r.Left, r.Top, r.Right, r.Bottom);
+				d.Move(r.Right + 30, r.Bottom + 30, MouseButtons.None);
+			}
+			return d.Components;
+		}
+
+		[Fact]
+		public void D3_SelectMoveResizeAndDeleteAnElement()
+		{
+			using (Designer d = new Designer())
+			{
+				Element[] made = Boxes(d, "Rectangle", new RectangleF(20, 20, 80, 40), new RectangleF(150, 20, 50, 50));
+				d.Click(35, 30);
+				Assert.Equal(new object[] { made[0] }, d.Selection);
+
+				d.DragDrop(35, 30, 76, 88);
+				Near(new RectangleF(60, 80, 80, 40), made[0].Bounds);
+				Assert.True(d.Changed(made[0], "Location"));
+
+				d.Drag(140, 120, 161, 139);
+				Near(new RectangleF(60, 80, 100, 60), made[0].Bounds);
+
+				d.Key(Keys.Delete);
+				Assert.Equal(new[] { made[1] }, d.Components);
+				Assert.Equal(new[] { made[1] }, d.Picture.Elements.Cast<Element>().ToArray());
+				Assert.Equal(new object[] { d.Picture }, d.Selection);
+			}
+		}
+
+		[Fact]
+		public void ClickSelectsOneElementAndALassoOnlyTheEnclosedOnes()
+		{
+			using (Designer d = new Designer())
+			{
+				Element[] made = Boxes(d, "Ellipse", new RectangleF(20, 20, 40, 40),
+					new RectangleF(80, 20, 40, 40), new RectangleF(140, 20, 40, 40));
+				d.Click(30, 30);
+				d.Click(90, 30);
+				Assert.Equal(new object[] { made[1] }, d.Selection);
+
+				d.Drag(10, 10, 130, 70);
+				Assert.Equal(new object[] { made[0], made[1] }, d.Selection.OrderBy(e => ((Element)e).Location.X).ToArray());
+				d.Drag(10, 10, 100, 70);
+				Assert.Equal(new object[] { made[0] }, d.Selection);
+				d.Drag(300, 300, 320, 320);
+				Assert.Equal(new object[] { d.Picture }, d.Selection);
+			}
+		}
+
+		[Fact]
+		public void CtrlDragAddsACopyAndLeavesTheOriginal()
+		{
+			using (Designer d = new Designer())
+			{
+				Element original = Boxes(d, "Ellipse", new RectangleF(20, 20, 40, 40))[0];
+				d.DragDrop(30, 30, 131, 29, true);
+				Element copy = Assert.Single(d.Components, e => e != original);
+				Assert.IsType<EllipseShape>(copy);
+				Near(new RectangleF(20, 20, 40, 40), original.Bounds);
+				Near(new RectangleF(120, 20, 40, 40), copy.Bounds);
+				Assert.Equal(new object[] { copy }, d.Selection);
+				Assert.Equal(new[] { original, copy }, d.Picture.Elements.Cast<Element>().ToArray());
+			}
+		}
+
+		[Fact]
+		public void AGrabHandleResizesAgainstTheOppositeCornerAndEscapeRestores()
+		{
+			using (Designer d = new Designer())
+			{
+				Element box = Boxes(d, "Rectangle", new RectangleF(20, 20, 80, 40))[0];
+				d.Drag(20, 20, 1, 9);
+				Near(new RectangleF(0, 10, 100, 50), box.Bounds);
+				Assert.True(d.Changed(box, "Size"));
+
+				d.Down(100, 60);
+				d.Move(150, 90);
+				Near(new RectangleF(0, 10, 150, 80), box.Bounds);
+				d.Key(Keys.Escape);
+				d.Up(150, 90);
+				Near(new RectangleF(0, 10, 100, 50), box.Bounds);
+			}
+		}
+
+		[Fact]
+		public void TheSpinAdornmentRotatesAndShears()
+		{
+			using (Designer d = new Designer())
+			{
+				Element[] made = Boxes(d, "Rectangle", new RectangleF(40, 140, 80, 40), new RectangleF(240, 140, 80, 40));
+				// the rotation arrow runs right from the centre, the shear arrow up
+				d.Click(50, 150);
+				d.Drag(150, 160, 80, 250);
+				Assert.Equal(90f, made[0].Rotation, 3);
+				Assert.True(d.Changed(made[0], "Rotation"));
+
+				d.Click(250, 150);
+				d.Drag(280, 90, 300, 90);
+				Assert.NotEqual(0f, made[1].Shearing);
+				Assert.True(d.Changed(made[1], "Shearing"));
+				Assert.Equal(0f, made[1].Rotation);
+			}
+		}
+
+		[Fact]
+		public void PointsOfAPolylineMoveAddAndSnapToTheGrid()
+		{
+			using (Designer d = new Designer())
+			{
+				d.Tool("Polyline");
+				d.Click(20, 20);
+				d.Click(100, 20);
+				d.Click(100, 80);
+				d.Key(Keys.Escape);
+				d.Move(300, 300, MouseButtons.None);
+				PolylineShape line = (PolylineShape)d.Components.Single();
+				d.Host.Exec(ControlID.AddNewPoints, null);
+				d.Drag(100, 20, 140, 30);
+				d.Click(60, 100);
+				Assert.Equal(new[] { new Vector(20, 20), new Vector(140, 30), new Vector(60, 100), new Vector(100, 80) },
+					line.Points.Cast<Vector>().ToArray());
+				Assert.True(d.Changed(line, "Points"));
+
+				d.Host.Exec(ControlID.RootMode, null);
+				d.Root.GridSpacing = new FSize(25, 25);
+				d.Host.Exec(ControlID.SnapPointsToGrid, null);
+				Assert.Equal(new[] { new Vector(25, 25), new Vector(150, 25), new Vector(50, 100), new Vector(100, 75) },
+					line.Points.Cast<Vector>().ToArray());
+			}
+		}
+
+		[Fact]
+		public void AlignAndSizeToGridSnapTheBounds()
+		{
+			using (Designer d = new Designer())
+			{
+				Element box = Boxes(d, "Rectangle", new RectangleF(20, 20, 80, 40))[0];
+				d.Root.GridSpacing = new FSize(25, 25);
+				d.Invoke(StandardCommands.AlignToGrid);
+				Near(new RectangleF(25, 25, 80, 40), box.Bounds);
+				d.Invoke(StandardCommands.SizeToGrid);
+				Near(new RectangleF(25, 25, 75, 50), box.Bounds);
+				Assert.True(d.Changed(box, "Size"));
+			}
+		}
+
+		[Fact]
+		public void BringToFrontAndSendToBackReorderTheElements()
+		{
+			using (Designer d = new Designer())
+			{
+				Element[] made = Boxes(d, "Rectangle", new RectangleF(20, 20, 40, 40),
+					new RectangleF(80, 20, 40, 40), new RectangleF(140, 20, 40, 40));
+				MenuCommand front = d.Host.MenuCommands.FindCommand(StandardCommands.BringToFront);
+				Assert.True(front.OleStatus == 0 || !front.Enabled, "the last element is at the front");
+				d.Click(25, 25);
+				d.Invoke(StandardCommands.BringToFront);
+				Assert.Equal(new[] { made[1], made[2], made[0] }, d.Picture.Elements.Cast<Element>().ToArray());
+				Assert.True(d.Changed(d.Picture, "Elements"));
+				d.Invoke(StandardCommands.SendToBack);
+				Assert.Equal(made, d.Picture.Elements.Cast<Element>().ToArray());
+
+				d.Invoke(StandardCommands.SelectAll);
+				Assert.Equal(made, d.Selection.Cast<Element>().OrderBy(e => e.Location.X).ToArray());
+			}
+		}
+
+		[Fact]
+		public void CutThenPasteRestoresAnEqualElement()
+		{
+			using (Designer d = new Designer())
+			{
+				RectangleShape cut = (RectangleShape)Boxes(d, "Rounded Rectangle", new RectangleF(20, 20, 80, 40))[0];
+				d.Invoke(StandardCommands.Cut);
+				Assert.Empty(d.Components);
+				Assert.Equal(0, d.Picture.Elements.Count);
+
+				d.Invoke(StandardCommands.Paste);
+				d.Invoke(StandardCommands.Paste);
+				Element[] pasted = d.Components;
+				Assert.Equal(2, pasted.Length);
+				foreach (RectangleShape e in pasted)
+				{
+					Assert.NotSame(cut, e);
+					Assert.True(e.Rounded);
+					Near(cut.Bounds, e.Bounds);
+				}
+				Assert.NotEqual(pasted[0].Site.Name, pasted[1].Site.Name);
+				Assert.Equal(new object[] { pasted[1] }, d.Selection);
+				Assert.Equal(pasted, d.Picture.Elements.Cast<Element>().ToArray());
+			}
+		}
+
+		[Fact]
+		public void AGroupIsCopiedWithItsChildrenAndUngroupRestoresThem()
+		{
+			using (Designer d = new Designer())
+			{
+				Element[] made = Boxes(d, "Ellipse", new RectangleF(20, 20, 40, 40), new RectangleF(80, 20, 40, 40));
+				d.Invoke(StandardCommands.SelectAll);
+				d.Host.Exec(ControlID.CreateGroup, null);
+				Group group = (Group)d.Selection.Single();
+				Near(new RectangleF(20, 20, 100, 40), group.GetRelativeBounds(d.Picture));
+				Assert.True(d.Changed(d.Picture, "Elements"));
+
+				d.Invoke(StandardCommands.Copy);
+				d.Invoke(StandardCommands.Paste);
+				Group copy = (Group)d.Selection.Single(e => e is Group);
+				Assert.NotSame(group, copy);
+				Assert.Subset(new HashSet<Element>(d.Components), new HashSet<Element>(copy.Elements.Cast<Element>()));
+				d.Host.Selection.SetSelectedComponents(new object[] { copy });
+				d.Host.Exec(ControlID.UnGroup, null);
+				Assert.Equal(made.Select(e => e.Bounds), d.Selection.Cast<Element>().Select(e => e.Bounds).OrderBy(r => r.X));
+				Assert.DoesNotContain(copy, d.Components);
+
+				d.Host.Selection.SetSelectedComponents(new object[] { group });
+				d.Host.Exec(ControlID.UnGroup, null);
+				Assert.Equal(made, d.Selection.Cast<Element>().OrderBy(e => e.Location.X).ToArray());
+				Assert.Equal(new RectangleF(20, 20, 40, 40), made[0].GetRelativeBounds(d.Picture));
+				Assert.Equal(4, d.Picture.Elements.Count);
+			}
+		}
+
+		[Fact]
+		public void ZoomKeepsThePictureInTheMiddleOfTheViewPortInPlace()
+		{
+			using (Designer d = new Designer())
+			{
+				Control v = d.View;
+				int t = d.Root.Grid.RulerThickness;
+				Vector middle = new Vector(t + (v.ClientSize.Width - t - v.Controls.OfType<VScrollBar>().Single().Width) / 2f,
+					t + (v.ClientSize.Height - t - v.Controls.OfType<HScrollBar>().Single().Height) / 2f);
+				Vector p = d.Root.PointDeviceToPicture(middle);
+				d.Host.Exec(ControlID.ZoomIn, null);
+				Assert.True((d.Root.PointPictureToDevice(p) - middle).Length < 0.01, "moved to " + d.Root.PointPictureToDevice(p));
+			}
 		}
 	}
 }

@@ -89,22 +89,18 @@ namespace TorraNor.Drawing.Design {
 			Vector referenceDevice = DeviceReferencePoint;
 			hitPath.Reset();
 			hitPath.AddLine(referenceDevice, RotationEnd);
-			hitPath.Widen(widenRotationPen);
-			if (hitPath.IsVisible(p))
+			if (hitPath.IsOutlineVisible(p, widenRotationPen))
 				return HitResult.RotationAdornment;
 
 			hitPath.Reset();
 			hitPath.AddLine(referenceDevice, ShearEnd);
-			hitPath.Widen(widenShearPen);
-			if (hitPath.IsVisible(p))
+			if (hitPath.IsOutlineVisible(p, widenShearPen))
 				return HitResult.ShearAdornment;
 
 			hitPath.Reset();
 			RectangleF circle = EllipseBoundary;
 			hitPath.AddEllipse(circle);
-			hitPath.Widen(widenRotationPen);
-			hitPath.AddEllipse(circle);
-			if (hitPath.IsVisible(p))
+			if (hitPath.IsOutlineVisible(p, widenRotationPen) || hitPath.IsVisible(p))
 				return HitResult.RotationAdornment;
 
 			return HitResult.None;

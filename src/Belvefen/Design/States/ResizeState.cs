@@ -77,6 +77,27 @@ namespace TorraNor.Drawing.Design.States
 				(TransformationReference) d.OriginalReferences[index];
 		}
 
+		public override void MouseMoveLeft(Point point)
+		{
+			RectangleF bounds = NewBounds(point);
+			if ((hasWidth && bounds.Width == 0) || (hasHeight && bounds.Height == 0))
+				return;
+			matrix = new ScalingTranslation(d.ReferenceBounds, bounds);
+
+			// Apply the transform to each object, from its original.
+			int i = 0;
+			foreach (Element e in d.SelectedElements)
+			{
+				RestoreProperties(e, i++);
+				e.SetRelativeBounds(matrix * e.GetRelativeBounds(d.Picture), d.Picture);
+			}
+
+			if (transformAdornment)
+				d.ReferencePoint = matrix.TransformPoint(d.OriginalReferencePoint);
+
+			d.View.InvalidateOverlay();
+		}
+
 		// Compute new bounds from a grab handle, aware of restrictions
 		// based on the element bound (not adornment bounds).
 		RectangleF NewBounds(Point point)

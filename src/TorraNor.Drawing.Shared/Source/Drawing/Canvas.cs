@@ -318,7 +318,9 @@ namespace TorraNor.Drawing
 		private DragEventArgs CreateClientDragEvent(DragEventArgs drgevent)
 		{
 			Point mousePoint = this.PointToClient(new Point(drgevent.X, drgevent.Y));
-			return new DragEventArgs(drgevent.Data, drgevent.KeyState, mousePoint.X, mousePoint.Y, drgevent.AllowedEffect, drgevent.Effect);
+			// Mono's drag and drop gives no key state: take the Ctrl key (8) from the keyboard.
+			int keyState = drgevent.KeyState | ((ModifierKeys & Keys.Control) != 0 ? 8 : 0);
+			return new DragEventArgs(drgevent.Data, keyState, mousePoint.X, mousePoint.Y, drgevent.AllowedEffect, drgevent.Effect);
 		}
 		protected override void OnPaint(PaintEventArgs e)
 		{

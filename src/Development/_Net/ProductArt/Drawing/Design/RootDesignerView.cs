@@ -220,7 +220,7 @@ namespace TorraNor.Drawing.Design
 					return;
 
 				RectangleF viewPort = ViewPort;
-				Vector viewCenter = view.VectorDeviceToPage(new Vector(viewPort.Width, viewPort.Height) / 2);
+				Vector viewCenter = view.VectorDeviceToPage((Vector) viewPort.Location + new Vector(viewPort.Width, viewPort.Height) / 2);
 				ScalingTranslation oldZoom =
 					ScalingTranslation.FromScalingReference(view.Scaling, viewCenter);
 				Vector deltaOffset = view.Offset / view.Scaling - oldZoom.Offset / oldZoom.Scaling;
