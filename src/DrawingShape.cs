@@ -439,24 +439,18 @@ namespace TorraNor.Drawing
 			float half = width / 2;
 			float extent = half;
 
-			PointF[] points = devicePath.PathPoints;
-			byte[] types = devicePath.PathTypes;
 			bool miter = width > 1 && (penStyle.LineJoin == LineJoin.Miter || penStyle.LineJoin == LineJoin.MiterClipped);
+			if (miter)
+				extent = half * MiterLimit;
+
+			// an open figure ends without a CloseSubpath mark on its last point
 			bool open = false;
-
-			int first = 0;
-			for (int i = 0; i < points.Length; i++)
+			byte[] types = devicePath.PathTypes;
+			for (int i = 0; i < types.Length; i++)
 			{
-				// i ends a figure when it is the last point or the next point starts one
-				if (i + 1 < points.Length && (types[i + 1] & (byte)PathPointType.PathTypeMask) != (byte)PathPointType.Start)
-					continue;
-
-				bool closed = (types[i] & (byte)PathPointType.CloseSubpath) != 0;
-				if (!closed)
+				bool last = i + 1 == types.Length || (types[i + 1] & (byte)PathPointType.PathTypeMask) == (byte)PathPointType.Start;
+				if (last && (types[i] & (byte)PathPointType.CloseSubpath) == 0)
 					open = true;
-				if (miter)
-					extent = Math.Max(extent, half * GetMiterFactor(points, first, i, closed));
-				first = i + 1;
 			}
 
 			if (open)
@@ -465,38 +459,6 @@ namespace TorraNor.Drawing
 				extent = Math.Max(extent, GetCapExtent(penStyle.EndCap, half, width));
 			}
 			return extent;
-		}
-
-		// The largest miter length of a figure's corners, in half pen widths (at most the miter limit).
-		private static float GetMiterFactor(PointF[] points, int first, int last, bool closed)
-		{
-			if (closed && last > first && points[last] == points[first])
-				last--;
-
-			int count = last - first + 1;
-			float factor = 1f;
-			for (int k = 0; k < count; k++)
-			{
-				if (!closed && (k == 0 || k == count - 1))
-					continue;
-
-				PointF p = points[first + k];
-				PointF previous = points[first + (k + count - 1) % count];
-				PointF next = points[first + (k + 1) % count];
-
-				double ax = previous.X - p.X, ay = previous.Y - p.Y;
-				double bx = next.X - p.X, by = next.Y - p.Y;
-				double la = Math.Sqrt(ax * ax + ay * ay), lb = Math.Sqrt(bx * bx + by * by);
-				if (la < 1e-6 || lb < 1e-6)
-					continue;
-
-				// the miter reaches half / sin(angle / 2) from the corner
-				double cosAngle = (ax * bx + ay * by) / (la * lb);
-				double sinHalf = Math.Sqrt(Math.Max(0, (1 - cosAngle) / 2));
-				float f = (sinHalf * MiterLimit <= 1) ? MiterLimit : (float)(1 / sinHalf);
-				factor = Math.Max(factor, f);
-			}
-			return factor;
 		}
 
 		// How far (device pixels) a line cap paints beyond the end of an open figure.
