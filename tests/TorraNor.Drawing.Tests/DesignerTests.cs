@@ -568,6 +568,9 @@ namespace TorraNor.Drawing.Tests
 				Assert.True(d.Changed(made[0], "Rotation"));
 
 				d.Click(250, 150);
+				// a click on the rotation arrow, without a move, does not rotate
+				d.Click(350, 160);
+				Assert.Equal(0f, made[1].Rotation);
 				d.Drag(280, 90, 300, 90);
 				Assert.NotEqual(0f, made[1].Shearing);
 				Assert.True(d.Changed(made[1], "Shearing"));
@@ -635,6 +638,23 @@ namespace TorraNor.Drawing.Tests
 
 				d.Invoke(StandardCommands.SelectAll);
 				Assert.Equal(made, d.Selection.Cast<Element>().OrderBy(e => e.Location.X).ToArray());
+			}
+		}
+
+		[Fact]
+		public void BringForwardAndSendBackwardMoveOneStep()
+		{
+			using (Designer d = new Designer())
+			{
+				Element[] made = Boxes(d, "Rectangle", new RectangleF(20, 20, 60, 60),
+					new RectangleF(50, 30, 60, 60), new RectangleF(80, 40, 60, 60));
+				d.Click(25, 25);
+				d.Invoke(StandardCommands.BringForward);
+				Assert.Equal(new[] { made[1], made[0], made[2] }, d.Picture.Elements.Cast<Element>().ToArray());
+				Assert.True(d.Changed(d.Picture, "Elements"));
+				d.Invoke(StandardCommands.BringForward);
+				d.Invoke(StandardCommands.SendBackward);
+				Assert.Equal(new[] { made[1], made[0], made[2] }, d.Picture.Elements.Cast<Element>().ToArray());
 			}
 		}
 

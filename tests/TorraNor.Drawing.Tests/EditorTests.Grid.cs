@@ -25,8 +25,11 @@ namespace TorraNor.Drawing.Tests
 	/// </summary>
 	public partial class EditorTests
 	{
-		/// <summary>The grid's side of one property: context and editor service, whose ShowDialog shows the form modally and runs the next step in it.</summary>
-		sealed class Grid : ITypeDescriptorContext, IWindowsFormsEditorService
+		/// <summary>
+		/// The grid's side of one property: context, component change service (counting the changes) and
+		/// editor service, whose ShowDialog shows the form modally and runs the next step in it.
+		/// </summary>
+		sealed class Grid : ITypeDescriptorContext, IWindowsFormsEditorService, IComponentChangeService
 		{
 			public readonly object Component;
 			public readonly PropertyDescriptor Property;
@@ -94,12 +97,19 @@ namespace TorraNor.Drawing.Tests
 				}
 			}
 
-			public object GetService(Type type) { return type == typeof(IWindowsFormsEditorService) ? this : type == typeof(IDesignerHost) ? host : null; }
+			public object GetService(Type type) { return type == typeof(IWindowsFormsEditorService) || type == typeof(IComponentChangeService) ? this : type == typeof(IDesignerHost) ? host : null; }
 			IContainer ITypeDescriptorContext.Container { get { return Components; } }
 			object ITypeDescriptorContext.Instance { get { return Component; } }
 			PropertyDescriptor ITypeDescriptorContext.PropertyDescriptor { get { return Property; } }
-			public bool OnComponentChanging() { return true; }
-			public void OnComponentChanged() { Changes++; }
+			// as Mono's PropertyGrid answers
+			public bool OnComponentChanging() { return false; }
+			public void OnComponentChanged() { }
+			public void OnComponentChanging(object component, MemberDescriptor member) { }
+			public void OnComponentChanged(object component, MemberDescriptor member, object oldValue, object newValue) { if (component == Component && member == Property) Changes++; }
+			public event ComponentEventHandler ComponentAdded, ComponentAdding, ComponentRemoved, ComponentRemoving;
+			public event ComponentChangedEventHandler ComponentChanged;
+			public event ComponentChangingEventHandler ComponentChanging;
+			public event ComponentRenameEventHandler ComponentRename;
 			public void CloseDropDown() { }
 			public void DropDownControl(Control control) { }
 		}

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.ComponentModel.Design.Serialization;
 using System.Drawing;
 using System.Drawing.Design;
 using System.Drawing.Drawing2D;
@@ -27,7 +28,7 @@ namespace TorraNor.Drawing.Tests
 		public void D4_EditingAPropertyInItsDialogChangesTheElementAndItsDrawing()
 		{
 			RectangleShape shape = Box(new PenStyle(Color.Black, 1));
-			shape.BrushStyle = new SolidBrushStyle(Color.White);
+			new Grid(shape, "BrushStyle", null, f => { Pick(Page(f, "solid"), "colorButton", Color.White); Ok(f); }).Edit();
 			new Grid(shape, "PenStyle", null, f => { Pick(f, "colorButton", Color.Blue); Type(f, "widthBox", "9"); Ok(f); }).Edit();
 			Assert.Equal(Color.Blue.ToArgb(), shape.PenStyle.Color.ToArgb());
 			Assert.Equal(9f, shape.PenStyle.Width);
@@ -224,7 +225,8 @@ namespace TorraNor.Drawing.Tests
 		[Theory]
 		[InlineData(typeof(Scaling), "X", "Y")]
 		[InlineData(typeof(FSize), "Width", "Height")]
-		public void ScalingAndFSizeReadTheTypedTextAndAreBuiltFromTheirParts(Type type, string first, string second)
+		[InlineData(typeof(Vector), "X", "Y")]
+		public void ScalingFSizeAndVectorReadTheTypedTextAndAreBuiltFromTheirParts(Type type, string first, string second)
 		{
 			TypeConverter converter = TypeDescriptor.GetConverter(type);
 			CultureInfo culture = CultureInfo.InvariantCulture;
@@ -232,6 +234,7 @@ namespace TorraNor.Drawing.Tests
 			Assert.Equal(new[] { first, second }, converter.GetProperties(value).Cast<PropertyDescriptor>().Select(p => p.Name).Take(2));
 			Assert.Equal("2, 0.5", converter.ConvertTo(null, culture, value, typeof(string)));
 			Assert.Equal(value, converter.ConvertFrom(null, culture, " 2,0.5 "));
+			Assert.Equal(value, ((InstanceDescriptor)converter.ConvertTo(value, typeof(InstanceDescriptor))).Invoke());
 			Assert.Throws<ArgumentException>(() => converter.ConvertFrom(null, culture, "2"));
 			Assert.Throws<ArgumentException>(() => converter.ConvertFrom(null, culture, "1, 2, 3"));
 		}
@@ -277,6 +280,7 @@ namespace TorraNor.Drawing.Tests
 			Assert.True(paint(new PenStyleEditor(), null).GetPixel(20, 10).GetBrightness() < 0.5f, "the default pen is black");
 			Bitmap text = paint(new TextStyleEditor(), new TextStyle(Color.Red, 14));
 			Assert.Contains(Enumerable.Range(0, 800).Select(i => text.GetPixel(i % 40, i / 40)), c => c.R > 200 && c.G < 80);
+			Is(Color.Red, paint(new BrushStyleEditor(), new SolidBrushStyle(Color.Red)).GetPixel(20, 10));
 		}
 	}
 }

@@ -163,6 +163,12 @@ namespace TorraNor.Drawing.Tests
 			return values.Select(v => new object[] { v });
 		}
 
+		[Fact]
+		public void AGradientColorShownAsTextIsNotItsInstanceDescriptor()
+		{
+			Assert.IsType<string>(TypeDescriptor.GetConverter(typeof(GradientColor)).ConvertTo(new GradientColor(0.25f, Color.Red), typeof(string)));
+		}
+
 		[Theory]
 		[MemberData(nameof(Values))]
 		public void EachConverterWritesCodeThatRecreatesAnEqualValue(object value)

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Drawing;
 
 namespace TorraNor.Drawing
@@ -7,6 +8,7 @@ namespace TorraNor.Drawing
 	/// Represents a point or a displacement on a two-dimensional plane.
 	/// </summary>
 	[Serializable]
+	[TypeConverter(typeof(TorraNor.Drawing.Design.VectorConverter))]
 	public struct Vector
 	{
 		/// <summary>

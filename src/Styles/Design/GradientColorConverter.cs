@@ -19,7 +19,7 @@ namespace TorraNor.Drawing.Styles.Design {
 		}
 
 		public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType) {
-			if (value is GradientColor) {
+			if (value is GradientColor && destinationType == typeof(InstanceDescriptor)) {
 				GradientColor color = (GradientColor)value;
 				Type[] paramTypes;
 				object[] paramValues;

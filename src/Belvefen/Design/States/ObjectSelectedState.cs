@@ -259,6 +259,11 @@ namespace TorraNor.Drawing.Design.States
 
 		public override void BringForward()
 		{
+			MoveOneStep("Bring Forward", 1);
+		}
+
+		void MoveOneStep(string description, int step)
+		{
 			if (PrimaryLeafSelection == null)
 				return;
 
@@ -268,10 +273,10 @@ namespace TorraNor.Drawing.Design.States
 
 			ElementCollection elements = parent.Elements;
 			int index = elements.IndexOf(PrimaryLeafSelection);
-			if (index == -1 || index == elements.Count - 1)
+			if (index == -1 || index + step < 0 || index + step == elements.Count)
 				return;
 
-			using (DesignerTransaction t = d.CreateTransaction("Bring Forward"))
+			using (DesignerTransaction t = d.CreateTransaction(description))
 			{
 				for(int i = 0; i < d.OrderedSelection.Count; ++i)
 				{
@@ -279,7 +284,7 @@ namespace TorraNor.Drawing.Design.States
 					if (parent == element.Parent)
 					{
 						d.RaiseComponentChanging(parent, "Elements");
-						parent.Elements.MoveToIndex(element, index);
+						parent.Elements.MoveToIndex(element, index + step);
 						d.RaiseComponentChanged(parent, "Elements", null, null);
 					}
 				}
@@ -295,6 +300,7 @@ namespace TorraNor.Drawing.Design.States
 
 		public override void SendBackward()
 		{
+			MoveOneStep("Send Backward", -1);
 		}
 
 		void ChangeZOrder(string description, bool front)

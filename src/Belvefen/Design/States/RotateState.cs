@@ -56,6 +56,7 @@ namespace TorraNor.Drawing.Design.States
 			referencePoint = d.ReferencePoint;
 
 			startAngle = d.ReferenceAngle;
+			d.RotationAngle = startAngle;
 		}
 
 		public override void MouseMoveLeft(Point point)

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.ComponentModel.Design;
 using System.Drawing;
 using System.Drawing.Design;
 using System.Globalization;
@@ -14,7 +15,7 @@ namespace TorraNor.Drawing.Design
 	/// </summary>
 	/// <remarks>
 	/// MultiPointShape.Points has no setter, so the list is changed in place (announced through
-	/// the context's OnComponentChanging/OnComponentChanged) and the same list is returned.
+	/// the provider's IComponentChangeService) and the same list is returned.
 	/// </remarks>
 	public class PointListEditor : UITypeEditor
 	{
@@ -42,15 +43,17 @@ namespace TorraNor.Drawing.Design
 			{
 				return value;
 			}
-			if (context != null && !context.OnComponentChanging())
+			IComponentChangeService changes =
+				(IComponentChangeService)provider.GetService(typeof(IComponentChangeService));
+			if (changes != null && context != null)
 			{
-				return value;
+				changes.OnComponentChanging(context.Instance, context.PropertyDescriptor);
 			}
 			points.Clear();
 			points.AddRange(newPoints);
-			if (context != null)
+			if (changes != null && context != null)
 			{
-				context.OnComponentChanged();
+				changes.OnComponentChanged(context.Instance, context.PropertyDescriptor, null, null);
 			}
 			return value;
 		}

@@ -1,5 +1,7 @@
+using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using TorraNor.Drawing.Styles.Design;
 
 
 namespace TorraNor.Drawing.Styles {
@@ -7,6 +9,7 @@ namespace TorraNor.Drawing.Styles {
 	/// The base of the SubStyles that describe how an area is filled
 	/// (solid, hatch, linear gradient, texture).
 	/// </summary>
+	[Editor(typeof(BrushStyleEditor), typeof(System.Drawing.Design.UITypeEditor))]
 	public abstract class BrushStyle : SubStyle {
 		/// <summary>
 		/// The opacity (between 0 and 1) of the fill.
