@@ -81,6 +81,18 @@ namespace TorraNor.Drawing.Tests
 				}
 			}
 
+			// Checks that the last shot is what a fresh Canvas shows of a copy of the picture.
+			public void IsAsDrawnAfresh()
+			{
+				using (Host fresh = new Host(new Picture(Canvas.Picture), Form.ClientSize.Width, Form.ClientSize.Height))
+				{
+					fresh.Shot();
+					for (int x = 0; x < shot.Width; x++)
+						for (int y = 0; y < shot.Height; y++)
+							Assert.True(shot.GetPixel(x, y) == fresh.shot.GetPixel(x, y), "at " + x + "," + y + " the update left " + shot.GetPixel(x, y));
+				}
+			}
+
 			public int Count(Color color, Rectangle r)
 			{
 				int count = 0;
@@ -335,6 +347,20 @@ namespace TorraNor.Drawing.Tests
 				host.Is(Color.White, 30, 30);
 				host.Is(Color.Blue, 120, 30);
 				host.Is(Color.Magenta, 160, 110);
+			}
+		}
+
+		[Fact]
+		public void AnUpdateAfterAFilledPolygonLeavesNothingOfTheOldDrawing()
+		{
+			PolylineShape polygon = new PolylineShape(Points(150, 20, 250, 20, 200, 120), true);
+			polygon.BrushStyle = new SolidBrushStyle(Color.Blue);
+			RectangleShape r = Filled(10, 10, 60, 40, Color.Red);
+			using (Host host = new Host(PictureOf(polygon, r)))
+			{
+				r.Location = new Vector(35, 25);
+				host.Shot();
+				host.IsAsDrawnAfresh();
 			}
 		}
 

@@ -179,7 +179,11 @@ namespace TorraNor.Drawing.Properties
 					if (pastLimit)
 						region.Union(union);
 					else
-						region.Union(path);
+						// the path's pixels as rectangles: libgdiplus clips to a path region with
+						// the fill rule the Graphics last had, not the path's Winding
+						using (Region pathRegion = new Region(path))
+							foreach (RectangleF scan in pathRegion.GetRegionScans(new Matrix()))
+								region.Union(scan);
 					this.graphics.Clip = this.region;
 					ResetClipRectangles();
 				}
