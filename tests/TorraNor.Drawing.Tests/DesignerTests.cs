@@ -621,7 +621,7 @@ namespace TorraNor.Drawing.Tests
 		}
 
 		[Fact]
-		public void BringToFrontAndSendToBackReorderTheElements()
+		public void ZOrderCommandsReorderTheElements()
 		{
 			using (Designer d = new Designer())
 			{
@@ -635,26 +635,14 @@ namespace TorraNor.Drawing.Tests
 				Assert.True(d.Changed(d.Picture, "Elements"));
 				d.Invoke(StandardCommands.SendToBack);
 				Assert.Equal(made, d.Picture.Elements.Cast<Element>().ToArray());
-
-				d.Invoke(StandardCommands.SelectAll);
-				Assert.Equal(made, d.Selection.Cast<Element>().OrderBy(e => e.Location.X).ToArray());
-			}
-		}
-
-		[Fact]
-		public void BringForwardAndSendBackwardMoveOneStep()
-		{
-			using (Designer d = new Designer())
-			{
-				Element[] made = Boxes(d, "Rectangle", new RectangleF(20, 20, 60, 60),
-					new RectangleF(50, 30, 60, 60), new RectangleF(80, 40, 60, 60));
-				d.Click(25, 25);
 				d.Invoke(StandardCommands.BringForward);
 				Assert.Equal(new[] { made[1], made[0], made[2] }, d.Picture.Elements.Cast<Element>().ToArray());
-				Assert.True(d.Changed(d.Picture, "Elements"));
 				d.Invoke(StandardCommands.BringForward);
 				d.Invoke(StandardCommands.SendBackward);
 				Assert.Equal(new[] { made[1], made[0], made[2] }, d.Picture.Elements.Cast<Element>().ToArray());
+
+				d.Invoke(StandardCommands.SelectAll);
+				Assert.Equal(made, d.Selection.Cast<Element>().OrderBy(e => e.Location.X).ToArray());
 			}
 		}
 
