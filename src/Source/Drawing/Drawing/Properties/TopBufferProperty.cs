@@ -182,7 +182,8 @@ namespace TorraNor.Drawing.Properties
 						// the path's pixels as rectangles: libgdiplus clips to a path region with
 						// the fill rule the Graphics last had, not the path's Winding
 						using (Region pathRegion = new Region(path))
-							foreach (RectangleF scan in pathRegion.GetRegionScans(new Matrix()))
+						using (Matrix identity = new Matrix())
+							foreach (RectangleF scan in pathRegion.GetRegionScans(identity))
 								region.Union(scan);
 					this.graphics.Clip = this.region;
 					ResetClipRectangles();
