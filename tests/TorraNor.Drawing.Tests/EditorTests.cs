@@ -36,6 +36,19 @@ namespace TorraNor.Drawing.Tests
 			Shows(shape.PictureParent, Color.White);
 		}
 
+		[Fact]
+		public void EachShapeKeepsTheBrushItsDialogGaveIt()
+		{
+			RectangleShape a = Box(), b = Box();
+			new Grid(a, "BrushStyle", null, f => { Pick(Page(f, "solid"), "colorButton", Color.Red); Ok(f); }).Edit();
+			new Grid(b, "BrushStyle", null, f => Press(f, "cancelButton")).Edit();
+			Assert.False(a.BrushStyle.IsDefault, "cancelling B's dialog reset A's brush");
+			new Grid(b, "BrushStyle", null, f => { Pick(Page(f, "solid"), "colorButton", Color.Blue); Ok(f); }).Edit();
+			Is(Color.Red, ((SolidBrushStyle)a.BrushStyle).Color);
+			Is(Color.Blue, ((SolidBrushStyle)b.BrushStyle).Color);
+			Assert.NotSame(a.BrushStyle, b.BrushStyle);
+		}
+
 		[Theory]
 		[InlineData("PenStyle")]
 		[InlineData("TextStyle")]
@@ -281,6 +294,7 @@ namespace TorraNor.Drawing.Tests
 			Bitmap text = paint(new TextStyleEditor(), new TextStyle(Color.Red, 14));
 			Assert.Contains(Enumerable.Range(0, 800).Select(i => text.GetPixel(i % 40, i / 40)), c => c.R > 200 && c.G < 80);
 			Is(Color.Red, paint(new BrushStyleEditor(), new SolidBrushStyle(Color.Red)).GetPixel(20, 10));
+			Is(SolidBrushStyle.DefaultColor, paint(new BrushStyleEditor(), null).GetPixel(20, 10));
 		}
 	}
 }

@@ -11,7 +11,7 @@ namespace TorraNor.Drawing.Styles.Design
 
 		internal override object NullValueSubstitute
 		{
-			get {return new SolidBrushStyle();}
+			get {return new SolidBrushStyle(SolidBrushStyle.DefaultColor);}
 		}
 
 		internal override void PaintValueCore(ITypeDescriptorContext context, SubStyle value, Graphics graphics, Rectangle bounds)
@@ -29,7 +29,7 @@ namespace TorraNor.Drawing.Styles.Design
 				form = new BrushStyleForm();
 			}
 			result = form.EditValue(provider, (BrushStyle)value);
-			return form.NewValue;
+			return (BrushStyle)form.NewValue.Clone();
 		}
 	}
 }
