@@ -37,6 +37,12 @@ namespace TorraNor.Drawing.Properties {
 		//*/
 		public CompositeTransformProperty(CompositeTransformProperty original): base(original) {
 			tsMatrix = original.tsMatrix;
+			internalBounds = original.internalBounds;
+			if (original.clipData != null) {
+				clipData = new ClipRectangleData();
+				clipData.DrawRectangle = original.clipData.DrawRectangle;
+				clipData.EraseRectangle = original.clipData.EraseRectangle;
+			}
 		}
 
 

@@ -60,6 +60,9 @@ namespace TorraNor.Drawing.Properties {
 				else if (control != null && value == null)
 					Display.DecrementActivePictureCount();
 				control = value;
+				if (control != null)
+					using (System.Drawing.Graphics graphics = control.CreateGraphics())
+						dpi = new Scaling(graphics.DpiX, graphics.DpiY);
 			}
 		}
 		

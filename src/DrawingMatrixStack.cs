@@ -50,7 +50,8 @@ namespace TorraNor.Drawing {
 		
         
         public void Clear() {
-            size = 0;
+            while (size > 0)
+                Pop();
         }
 
 	}

@@ -90,7 +90,7 @@ namespace TorraNor.Drawing.Properties {
 		/// </param>
 		//*/
 		protected internal override void ScaleCoordinates(Scaling scaling) {
-			if (subStyle == null)
+			if (subStyle == null || !PenStyle.WidthIsSet)
 				return;
 			PenStyle.Width *= scaling.X;
 		}

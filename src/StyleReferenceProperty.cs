@@ -82,8 +82,8 @@ namespace TorraNor.Drawing.Properties {
 		public string StyleName {
 			get { return styleName; }
 			set {
-				if (styleName == null)
-					styleName = "";
+				if (value == null)
+					value = "";
 				if (styleName == value)
 					return;
 				styleName = value;

@@ -109,11 +109,11 @@ namespace TorraNor.Drawing
 
 		internal void ResetState()
 		{
+			ResetClip();
 			ResetTopBufferProperty();
 			ResetMatrix();
 			ResetPageUnitScale();
 			ResetGraphics();
-			ResetClip();
 			ResetPrepareDrawListProperty();
 			ResetFlags();
 			ResetParentPixelBounds();

@@ -115,7 +115,8 @@ namespace TorraNor.Drawing
 		internal void AddRange(Array addition) 
 		{
 			if (count == 0)
-			{	Items = addition;
+			{	Items = CreateArray(addition.Length);
+				Array.Copy(addition, Items, addition.Length);
 				count = addition.Length;
 			}
 			else
@@ -275,7 +276,7 @@ namespace TorraNor.Drawing
 		/// </summary>
 		protected bool Remove(object o)
 		{
-			for (int i=0;i<items.Length;i++)
+			for (int i=0;i<Count;i++)
 			{	if (items[i] == o)
 				{	RemoveAt(i);
 					return true;
@@ -362,7 +363,7 @@ namespace TorraNor.Drawing
 		/// Returns the index of an Object, or -1 if it is not found
 		/// </summary>
 		protected int IndexOf(object o)
-		{	for (int i=0;i<items.Length;i++)
+		{	for (int i=0;i<Count;i++)
 			{	if (items[i] == o) return i;
 			}
 

@@ -743,11 +743,11 @@ namespace TorraNor.Drawing
 		/// </returns>
 		public FMatrix GetParentToAncestorMatrix(Composite ancestor)
 		{
-			if (parent == null)
-				throw new ArgumentException("Ancestor not found in parent chain");
-			
 			if (ancestor == parent)
 				return FMatrix.Identity;
+			
+			if (parent == null)
+				throw new ArgumentException("Ancestor not found in parent chain");
 			
 			return parent.GetChildToAncestorMatrix(ancestor);
 		}

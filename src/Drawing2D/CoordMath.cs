@@ -22,7 +22,7 @@ namespace TorraNor.Drawing
     /// <include file='doc\CoordMath.uex' path='docs/doc[@for="CoordMath.SynchronizeConversion"]/*' />
     public static void SynchronizeConversion( PixelOffsetMode mode )
     {
-      RoundToDC = ( mode != PixelOffsetMode.Half );
+      RoundToDC = ( mode != PixelOffsetMode.Half && mode != PixelOffsetMode.HighQuality );
     }
 
     ///<summary>

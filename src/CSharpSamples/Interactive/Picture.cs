@@ -841,6 +841,7 @@ namespace TorraNor.Drawing
 
 			// used to create a Graphics object to render to
 			Graphics pntGraph = null;
+			bool updated = false;
 
 			try
 			{
@@ -849,7 +850,7 @@ namespace TorraNor.Drawing
 				// begin the new draw
 				Size vis = control.ClientSize;
 				buffer.BeginDisplayPass(drawContext, vis, false);
-				bool updated = true;
+				updated = true;
 				try
 				{
 					// disable erasing for infinite Pictures
@@ -954,7 +955,7 @@ namespace TorraNor.Drawing
 				drawContext.ResetState();
 			}
 
-			return true;
+			return updated;
 		}
 
 		protected virtual void OnComputeClipRegion(DrawEventArgs drawArgs)

@@ -43,11 +43,11 @@ namespace TorraNor.Drawing {
 			for (int i=0 ; i<elementArray.Length ; i++) {
 				Element element = elementArray[i];
 				Check.Argument(element != null, "Null Elements cannot be added.");
-				if (element.Parent == parent) {
+				if (parent != null && element.Parent == parent) {
 					MoveToIndex(element, Count-1);
 				} else {
 					base.Add(element);
-					element.AttachParent(parent);
+					if (parent != null) element.AttachParent(parent);
 				}
 			}
 		}
@@ -61,10 +61,9 @@ namespace TorraNor.Drawing {
 		/// <summary>Remove an element from the collection</summary>
 		public override bool Remove(Element element) {
 			if (base.Remove(element)) {
-				if (parent != null) {
+				if (parent != null)
 					element.DetachParent(parent);
-					return true;
-				}
+				return true;
 			}
 			return false;
 		}

@@ -158,6 +158,7 @@ namespace TorraNor.Drawing.Styles {
     }
 
     public void ResetAngle() {
+      this.angle = 0;
       this.Reset(SetFlags.Angle);
     }
 
@@ -213,6 +214,7 @@ namespace TorraNor.Drawing.Styles {
     }
 
     public void ResetWrapMode() {
+      this.data.WrapMode = DefaultWrapMode;
       this.Reset(SetFlags.WrapMode);
     }
     
@@ -244,6 +246,7 @@ namespace TorraNor.Drawing.Styles {
     }
 
     public void ResetGammaCorrection() {
+      this.data.GammaCorrection = false;
       this.Reset(SetFlags.GammaCorrection);
     }
 
@@ -279,6 +282,7 @@ namespace TorraNor.Drawing.Styles {
     }
 
     public void ResetFocus() {
+      this.focus = DefaultFocus;
       this.Reset(SetFlags.Focus);
     }
 
@@ -314,6 +318,7 @@ namespace TorraNor.Drawing.Styles {
     }
 
     public void ResetFocusScale() {
+      this.focusScale = DefaultFocusScale;
       this.Reset(SetFlags.FocusScale);
     }
 
@@ -343,6 +348,7 @@ namespace TorraNor.Drawing.Styles {
     }
 
     public void ResetStartColor() {
+      ColorUtility.CopyRGB(DefaultStartColor, ref this.startColor);
       this.Reset(SetFlags.StartColor);
     }
 
@@ -367,7 +373,7 @@ namespace TorraNor.Drawing.Styles {
     }
 
     public void ResetStartOpacity() {
-      this.startColor = ColorUtility.OpaqueColor(this.startColor);
+      this.StartOpacity = 1;
     }
 
     public Color EndColor {
@@ -396,6 +402,7 @@ namespace TorraNor.Drawing.Styles {
     }
 
     public void ResetEndColor() {
+      ColorUtility.CopyRGB(DefaultEndColor, ref this.endColor);
       this.Reset(SetFlags.EndColor);
     }
 
@@ -420,7 +427,7 @@ namespace TorraNor.Drawing.Styles {
     }
 
     public void ResetEndOpacity() {
-      this.endColor = ColorUtility.OpaqueColor(this.endColor);
+      this.EndOpacity = 1;
     }
 
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]

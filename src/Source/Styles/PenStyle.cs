@@ -730,7 +730,8 @@ namespace TorraNor.Drawing.Styles {
         }
 
         protected internal override void ScaleCoordinates(Scaling scaling) {
-            Width = Width * scaling.X;
+            if (WidthIsSet)
+                Width = Width * scaling.X;
         }
 
         void SetProperty(Properties property, bool valueChanged) {

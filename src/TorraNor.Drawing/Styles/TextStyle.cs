@@ -274,7 +274,7 @@ namespace TorraNor.Drawing.Styles
 		/// </summary>
 		public void ResetFaceName()
 		{
-			faceName = "";
+			FaceName = "";
 		}
 
 		/// <summary>

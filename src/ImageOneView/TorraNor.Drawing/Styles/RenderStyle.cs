@@ -344,7 +344,7 @@ namespace TorraNor.Drawing.Styles {
 			if (data.PixelOffsetModeSet) g.PixelOffsetMode = PixelOffsetMode;
 			if (data.CompositingQualitySet) g.CompositingQuality = CompositingQuality;
 
-			CoordMath.SynchronizeConversion(PixelOffsetMode);
+			CoordMath.SynchronizeConversion(g.PixelOffsetMode);
 		}
 
 		internal static readonly RenderStyle Empty = new RenderStyle();

@@ -119,7 +119,7 @@ namespace TorraNor.Drawing.Styles {
 		/// Sets the fill opacity to 100%.
 		/// </summary>
 		public override void ResetOpacity() {
-			color = ColorUtility.OpaqueColor(color);
+			Opacity = 1;
 		}
         
 		//for internal use only

@@ -185,7 +185,7 @@ namespace TorraNor.Drawing
 		}
 		protected override void Dispose(bool disposing)
 		{
-			if (picture != null)
+			if (disposing && picture != null)
 				{ picture.Dispose(); }
 			base.Dispose(disposing);
 		}
@@ -302,6 +302,7 @@ namespace TorraNor.Drawing
 			dragging = false;
 			savedDragOver = null;
 			updatingSet = false;
+			Display.Updating -= updatingHandler;
 			base.OnDragDrop(drgevent);
 			DragEventArgs clientEvent = CreateClientDragEvent(drgevent);
 			OnClientDragDrop(clientEvent);

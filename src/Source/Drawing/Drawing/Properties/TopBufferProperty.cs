@@ -211,7 +211,7 @@ namespace TorraNor.Drawing.Properties
 			}
 			catch
 			{
-				ResetRegionEmpty();
+				ResetRegionInfinite();
 			}
 		}
 
@@ -324,6 +324,7 @@ namespace TorraNor.Drawing.Properties
 					// we are trying to preserve any drawing done by the user...
 					graphics.DrawImageUnscaled(oldBuffer, 0, 0);
 					MakeEmpty();
+					AddExposedRectangles(oldClipSize, value);
 				}
 				try
 				{
