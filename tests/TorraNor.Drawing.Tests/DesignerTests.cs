@@ -602,6 +602,15 @@ namespace TorraNor.Drawing.Tests
 				d.Host.Exec(ControlID.SnapPointsToGrid, null);
 				Assert.Equal(new[] { new Vector(25, 25), new Vector(150, 25), new Vector(50, 100), new Vector(100, 75) },
 					line.Points.Cast<Vector>().ToArray());
+
+				// Escape during a drag on a transformed shape, then another click, keeps its reference
+				line.Rotation = 30;
+				d.Host.Exec(ControlID.AddNewPoints, null);
+				d.Down(200, 200);
+				d.Key(Keys.Escape);
+				d.Up(200, 200);
+				d.Click(220, 200);
+				Assert.Equal(TransformationReferenceType.Center, line.TransformationReference.Type);
 			}
 		}
 

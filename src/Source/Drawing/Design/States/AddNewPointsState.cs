@@ -392,6 +392,7 @@ namespace TorraNor.Drawing.Design.States
 			if (d.View.Capture)
 			{
 				UndoChange();
+				RestoreTransformationReference();
 				d.View.Capture = false;
 			}
 			else
