@@ -190,6 +190,16 @@ namespace TorraNor.Drawing.Tests
 		}
 
 		[Fact]
+		public void AnEnumBoxSetToOfferNoDefaultIsWrittenSoByTheDesigner()
+		{
+			using (EnumComboBox box = new EnumComboBox())
+			{
+				box.ProvideDefault = false;
+				Assert.True(TypeDescriptor.GetProperties(box)["ProvideDefault"].ShouldSerializeValue(box));
+			}
+		}
+
+		[Fact]
 		public void StyleReferenceOffersThePictureStylesAndTheirEditorEditsCopiesKeptOnlyOnOk()
 		{
 			Style fill = new Style("Fill", null, new SolidBrushStyle(Color.Red), null, null);

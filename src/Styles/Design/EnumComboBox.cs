@@ -52,7 +52,7 @@ namespace TorraNor.Drawing.Styles.Design {
 			}
 		}
 
-		[DefaultValue(false)]
+		[DefaultValue(true)]
 		[Description("Specifies that a default value string should be provided (not set)")]
 		public bool ProvideDefault {
 			get {
