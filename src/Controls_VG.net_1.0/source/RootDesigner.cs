@@ -437,6 +437,7 @@ namespace TorraNor.Drawing.Design
 					if (componentChangeService != null)
 					{
 						componentChangeService.ComponentAdded -= new ComponentEventHandler(ComponentAdded);
+						componentChangeService.ComponentRemoving -= new ComponentEventHandler(ComponentRemoving);
 						componentChangeService.ComponentRemoved -= new ComponentEventHandler(ComponentRemoved);
 						componentChangeService.ComponentChanged -= new ComponentChangedEventHandler(ComponentChanged);
 						componentChangeService.ComponentRename -= new ComponentRenameEventHandler(ComponentRename);
@@ -910,7 +911,7 @@ namespace TorraNor.Drawing.Design
 		void IToolboxUser.ToolPicked(ToolboxItem tool)
 		{
 			ElementToolboxItem elementTool = tool as ElementToolboxItem;
-			if (tool != null)
+			if (elementTool != null)
 			{
 				currentState.ToolPicked(elementTool);
 			}

@@ -793,6 +793,7 @@ namespace TorraNor.Drawing.Design
 			// extant
 			RectangleF extant = view.Bounds;
 			if (visible.Width <= 0 || visible.Height <= 0 || extant.IsEmpty) {
+				updatingScrollBars = false;
 				return;
 			}
 
