@@ -72,6 +72,8 @@ namespace TorraNor.Drawing.Design {
                 this.buffer.Dispose();
                 this.buffer = null;
             }
+            this.majorPath.Dispose();
+            this.minorPath.Dispose();
             this.parent = null;
         }
 
@@ -380,6 +382,7 @@ namespace TorraNor.Drawing.Design {
                         graphics.ResetTransform() ;
                     }
                 }
+                stringFormat.Dispose() ;
             }
 
         }
