@@ -198,6 +198,8 @@ namespace TorraNor.Drawing.Styles.Design {
 		}
 		protected override void OnVisibleChanged(EventArgs e) {
 			if (this.Visible) {
+				for (int i = this.panel.Controls.Count - 1; i >= 0; i--)
+					this.panel.Controls[i].Dispose();
 				this.panel.Controls.Clear();
 				this.panel.SuspendLayout();
 				for (int i = 0; i < segments.Length; i++) {

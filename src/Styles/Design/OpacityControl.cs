@@ -35,7 +35,7 @@ namespace TorraNor.Drawing.Styles.Design {
 			this.components = new System.ComponentModel.Container();
 			this.slider = new TorraNor.Drawing.Styles.Design.Slider();
 			this.box = new System.Windows.Forms.TextBox();
-			this.errorProvider = new System.Windows.Forms.ErrorProvider();
+			this.errorProvider = new System.Windows.Forms.ErrorProvider(this.components);
 			this.toolTip = new System.Windows.Forms.ToolTip(this.components);
 			this.SuspendLayout();
 			// 

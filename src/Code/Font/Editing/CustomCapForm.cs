@@ -250,7 +250,7 @@ namespace TorraNor.Drawing.Styles.Design
             strokeJoinLabel = new System.Windows.Forms.Label();
             startCapLabel = new System.Windows.Forms.Label();
             endCapLabel = new System.Windows.Forms.Label();
-            errorProvider = new System.Windows.Forms.ErrorProvider();
+            errorProvider = new System.Windows.Forms.ErrorProvider(components);
             ((System.ComponentModel.ISupportInitialize)(widthScaleBar)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(widthBar)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(heightBar)).BeginInit();
@@ -763,6 +763,7 @@ namespace TorraNor.Drawing.Styles.Design
 
             if (!parsedOk)
             {
+                UpdateControls();
                 return false;
             }
 

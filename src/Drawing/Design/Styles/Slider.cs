@@ -134,8 +134,8 @@ namespace TorraNor.Drawing.Styles.Design
 					g.FillRectangle(brush, rectangle);
 				}
 			}
+			using (Pen pen = new Pen(hotColor))
 			{
-				Pen pen = new Pen(hotColor);
 				g.DrawRectangle(pen, rectangleX, rectangleY, rectangleWidth-1, rectangleHeight-1);
 				DrawSliderArrow(g, pen, hotColor);
 				float yb= rectangleY+rectangleHeight;
@@ -148,7 +148,6 @@ namespace TorraNor.Drawing.Styles.Design
 						float x = rectangleX+c*step;
 						g.DrawLine(pen,x,yb,x,yb+space);
 					}
-					pen.Dispose();
 				}
 			}
 		}

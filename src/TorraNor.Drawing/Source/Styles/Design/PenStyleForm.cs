@@ -308,7 +308,7 @@ namespace TorraNor.Drawing.Styles.Design
       this.opacityLabel = new System.Windows.Forms.Label();
       this.colorButton = new ColorButton();
       this.opacityControl = new OpacityControl();
-      this.errorProvider = new System.Windows.Forms.ErrorProvider();
+      this.errorProvider = new System.Windows.Forms.ErrorProvider(this.components);
       this.widthBox = new CustomComboBox();
       this.toolTip = new System.Windows.Forms.ToolTip(this.components);
       this.dashStyleBox = new EnumComboBox();

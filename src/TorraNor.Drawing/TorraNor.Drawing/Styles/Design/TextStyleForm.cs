@@ -106,6 +106,10 @@ namespace TorraNor.Drawing.Styles.Design
         {
           components.Dispose();
         }
+        if (brushStyleForm != null)
+        {
+          brushStyleForm.Dispose();
+        }
       }
       base.Dispose(disposing);
     }
