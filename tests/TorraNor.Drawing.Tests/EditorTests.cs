@@ -305,6 +305,12 @@ namespace TorraNor.Drawing.Tests
 			Assert.Contains(Enumerable.Range(0, 800).Select(i => text.GetPixel(i % 40, i / 40)), c => c.R > 200 && c.G < 80);
 			Is(Color.Red, paint(new BrushStyleEditor(), new SolidBrushStyle(Color.Red)).GetPixel(20, 10));
 			Is(SolidBrushStyle.DefaultColor, paint(new BrushStyleEditor(), null).GetPixel(20, 10));
+			// reset colours paint the default white to black again
+			LinearGradientBrushStyle gradient = new LinearGradientBrushStyle(new RectangleF(0, 0, 1, 1), BrushBoundsType.Relative, Color.Red, Color.Red, 0, true);
+			gradient.ResetStartColor();
+			gradient.ResetEndColor();
+			Bitmap sample = paint(new BrushStyleEditor(), gradient);
+			Assert.True(sample.GetPixel(1, 10).G > 200 && sample.GetPixel(38, 10).GetBrightness() < 0.2f, "sample " + sample.GetPixel(1, 10) + " to " + sample.GetPixel(38, 10));
 		}
 	}
 }

@@ -190,6 +190,28 @@ namespace TorraNor.Drawing.Tests
 			Assert.Throws<System.ComponentModel.InvalidEnumArgumentException>(() => plain.DrawAction = (ShapeDrawAction)99);
 		}
 
+		[Fact]
+		public void ElementListsKeepTheirOwnItemsAndReportWhatTheyRemove()
+		{
+			RectangleShape a = Filled(0, 0, 10, 10, Color.Red);
+			EllipseShape b = new EllipseShape(new RectangleF(0, 0, 10, 10));
+			RectangleShape[] added = { a };
+			Group group = new Group();
+			group.Elements.AddRange(added);
+			Assert.True(group.Elements.Remove(a));
+			Assert.Same(a, added[0]);
+			group.Elements.Add(b);
+			Assert.Same(b, Assert.Single(group.Elements));
+
+			// a collection of no Composite holds elements of no parent
+			ElementCollection loose = new ElementCollection();
+			loose.Add(a);
+			loose.AddRange(new Element[] { b });
+			Assert.Equal(new Element[] { a, b }, loose.Cast<Element>());
+			Assert.True(loose.Remove(a));
+			Assert.False(loose.Remove(a));
+		}
+
 		// R3 geometry and transformations
 
 		[Fact]
@@ -269,10 +291,15 @@ namespace TorraNor.Drawing.Tests
 		{
 			RectangleShape r = Filled(0, 0, 96, 48, Color.Red);
 			Picture picture = PictureOf(r);
+			r.PenStyle = new PenStyle(Color.Red);
+			Style named = new Style("named") { PenStyle = new PenStyle(Color.Red, 2) };
+			named.PenStyle.ResetWidth();
+			picture.StyleDefinitions.Add(named);
 			using (Host host = new Host(picture))
 			{
 				picture.PageUnit = GraphicsUnit.Inch;
 				Near(new RectangleF(0, 0, 1, 0.5f), r.Bounds);
+				Assert.False(r.PenStyle.WidthIsSet || named.PenStyle.WidthIsSet, "an unset pen width was scaled");
 				RectangleShape added = Filled(1, 0.5f, 0.5f, 0.5f, Color.Blue);
 				picture.Elements.Add(added);
 				host.Shot();
@@ -359,6 +386,30 @@ namespace TorraNor.Drawing.Tests
 			using (Host host = new Host(PictureOf(polygon, r)))
 			{
 				r.Location = new Vector(35, 25);
+				host.Shot();
+				host.IsAsDrawnAfresh();
+			}
+		}
+
+		[Fact]
+		public void ADrawPassCutShortLeavesTheNextPassRight()
+		{
+			RectangleShape r = Filled(20, 20, 60, 30, Color.Red);
+			Picture inner = PictureOf(r);
+			inner.ClipRectangle = new RectangleF(0, 0, 200, 150);
+			inner.Rotation = 30;
+			Picture picture = PictureOf(inner);
+			using (Host host = new Host(picture))
+			{
+				// a pass given up inside the inner picture, with its clip and transformation pushed
+				DrawContext context = DrawContext.DefaultContext;
+				TorraNor.Drawing.Properties.TopBufferProperty buffer =
+					(TorraNor.Drawing.Properties.TopBufferProperty)picture.GetProperty(TorraNor.Drawing.Properties.TopBufferProperty.Key);
+				buffer.BeginDisplayPass(context, host.Canvas.ClientSize, false);
+				inner.BeginDraw(context);
+				context.ResetState();
+
+				r.Location = new Vector(100, 60);
 				host.Shot();
 				host.IsAsDrawnAfresh();
 			}
@@ -536,9 +587,11 @@ namespace TorraNor.Drawing.Tests
 			Picture picture = new Picture() { PageUnit = GraphicsUnit.Millimeter };
 			picture.Elements.Add(group);
 			picture.StyleDefinitions.Add(new Style("named"));
+			picture.ClipRectangle = new RectangleF(0, 0, 30, 20);
 
 			Picture copy = new Picture(picture);
 			Assert.Equal(GraphicsUnit.Millimeter, copy.PageUnit);
+			Assert.Equal(picture.ClipRectangle, copy.ClipRectangle);
 			Assert.Equal("named", copy.StyleDefinitions[0].Name);
 			Assert.NotSame(picture.StyleDefinitions[0], copy.StyleDefinitions[0]);
 			Group groupCopy = (Group)copy.Elements[0];

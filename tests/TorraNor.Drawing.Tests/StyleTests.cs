@@ -409,6 +409,20 @@ namespace TorraNor.Drawing.Tests
 				Near(Color.Blue, shown[130, 130]);
 				Near(Color.Black, shown[81, 184]);
 			}
+
+			// a face name reset tells the owner, so the text is drawn again
+			TextStyle text = new TextStyle() { FaceName = "Serif" };
+			Owner owner = new Owner();
+			text.Parent = owner;
+			text.ResetFaceName();
+			Assert.Equal(1, owner.Changes);
+		}
+
+		sealed class Owner : ISubStyleParent
+		{
+			public int Changes;
+			public void ChildChanged(SubStyle child, ChangeType type) { Changes++; }
+			public void ReleaseChild(SubStyle child) { }
 		}
 	}
 }
