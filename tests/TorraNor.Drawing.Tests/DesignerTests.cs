@@ -211,7 +211,7 @@ namespace TorraNor.Drawing.Tests
 	}
 
 	/// <summary>
-	/// Design time: D1 the designer view, D2 creating elements from the toolbox, D6 the command bar.
+	/// Design time: the designer view, creating elements from the toolbox, the command bar.
 	/// </summary>
 	[Collection("Windows Forms")]
 	public class DesignerTests
@@ -227,7 +227,7 @@ namespace TorraNor.Drawing.Tests
 		}
 
 		[Fact]
-		public void D1_DesignerViewShowsThePictureWithGridAndZoom()
+		public void DesignerViewShowsThePictureWithGridAndZoom()
 		{
 			using (Designer d = new Designer())
 			{
@@ -320,7 +320,7 @@ namespace TorraNor.Drawing.Tests
 		}
 
 		[Fact]
-		public void D2_EachToolboxItemCreatesItsElement()
+		public void EachToolboxItemCreatesItsElement()
 		{
 			using (Designer d = new Designer())
 			{
@@ -392,7 +392,7 @@ namespace TorraNor.Drawing.Tests
 		}
 
 		[Fact]
-		public void D6_CommandBarReachesTheActiveDesignerThroughConnect()
+		public void CommandBarReachesTheActiveDesignerThroughConnect()
 		{
 			using (Designer d = new Designer())
 			{
@@ -464,7 +464,7 @@ namespace TorraNor.Drawing.Tests
 			Assert.Equal("42.00%", varOut);
 		}
 
-		// D3: select and edit
+		// Select and edit
 
 		static Element[] Boxes(Designer d, string tool, params RectangleF[] boxes)
 		{
@@ -478,7 +478,7 @@ namespace TorraNor.Drawing.Tests
 		}
 
 		[Fact]
-		public void D3_SelectMoveResizeAndDeleteAnElement()
+		public void SelectMoveResizeAndDeleteAnElement()
 		{
 			using (Designer d = new Designer())
 			{

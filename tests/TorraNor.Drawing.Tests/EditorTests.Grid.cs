@@ -20,7 +20,7 @@ using TorraNor.Drawing.Styles.Design.ColorEditing;
 namespace TorraNor.Drawing.Tests
 {
 	/// <summary>
-	/// The property grid's part in the D4 tests: a context and editor service per property, and the
+	/// The property grid's part in the editor tests: a context and editor service per property, and the
 	/// user's moves inside the dialogs (typing, picking a colour, pressing a button).
 	/// </summary>
 	public partial class EditorTests

@@ -18,14 +18,14 @@ using TorraNor.Drawing.Styles.Design.BrushStyleEditing;
 namespace TorraNor.Drawing.Tests
 {
 	/// <summary>
-	/// D4: the property grid's editors and converters, driven as the PropertyGrid drives them. Each
+	/// The property grid's editors and converters, driven as the PropertyGrid drives them. Each
 	/// dialog is shown modally; a step plays the user's part in it (sets its controls, presses OK).
 	/// </summary>
 	[Collection("Windows Forms")]
 	public partial class EditorTests
 	{
 		[Fact]
-		public void D4_EditingAPropertyInItsDialogChangesTheElementAndItsDrawing()
+		public void EditingAPropertyInItsDialogChangesTheElementAndItsDrawing()
 		{
 			RectangleShape shape = Box(new PenStyle(Color.Black, 1));
 			new Grid(shape, "BrushStyle", null, f => { Pick(Page(f, "solid"), "colorButton", Color.White); Ok(f); }).Edit();

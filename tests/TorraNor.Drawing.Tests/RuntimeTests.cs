@@ -16,7 +16,7 @@ using TorraNor.Drawing.Styles;
 namespace TorraNor.Drawing.Tests
 {
 	/// <summary>
-	/// The runtime jobs driven as a program does: a Picture on a Canvas in a shown Form (Xvfb),
+	/// The runtime driven as a program drives it: a Picture on a Canvas in a shown Form (Xvfb),
 	/// checked by the pixels on the screen and by the events raised.
 	/// </summary>
 	public class RuntimeTests
@@ -141,7 +141,7 @@ namespace TorraNor.Drawing.Tests
 			return picture;
 		}
 
-		// R1 draw
+		// Draw
 
 		[Fact]
 		public void EachShapeKindIsDrawnWhereItsGeometryIs()
@@ -212,7 +212,7 @@ namespace TorraNor.Drawing.Tests
 			Assert.False(loose.Remove(a));
 		}
 
-		// R3 geometry and transformations
+		// Geometry and transformations
 
 		[Fact]
 		public void RotatedShapeIsDrawnWhereItsTransformedBoundsSay()
@@ -350,7 +350,7 @@ namespace TorraNor.Drawing.Tests
 			}
 		}
 
-		// R4 live update and animation
+		// Live update and animation
 
 		[Fact]
 		public void ChangingAShownElementRedrawsOnlyTheAreaItTouched()
@@ -478,7 +478,7 @@ namespace TorraNor.Drawing.Tests
 			}
 		}
 
-		// R5 interaction
+		// Interaction
 
 		[Fact]
 		public void HitTestFindsTheTopElementAndEnclosedTestTheContainedOnes()
@@ -570,7 +570,7 @@ namespace TorraNor.Drawing.Tests
 			}
 		}
 
-		// R6 copy and dispose
+		// Copy and dispose
 
 		[Fact]
 		public void ClonesAreDeepAndIndependent()

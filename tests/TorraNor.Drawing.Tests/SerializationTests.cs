@@ -15,7 +15,7 @@ using TorraNor.Drawing.Styles;
 namespace TorraNor.Drawing.Tests
 {
 	/// <summary>
-	/// D5: the code Visual Studio writes into InitializeComponent for a value re-creates an equal value.
+	/// The code Visual Studio writes into InitializeComponent for a value re-creates an equal value.
 	/// That code is the InstanceDescriptor of the value's TypeConverter, its arguments written the same
 	/// way; when the descriptor is not complete, the serializer then sets each property that should be
 	/// serialized (adding the items of the content collections).
@@ -87,7 +87,7 @@ namespace TorraNor.Drawing.Tests
 		}
 
 		[Fact]
-		public void D5_TheSerializedPropertiesOfAStyledElementAreWrittenAsCodeThatRecreatesThem()
+		public void TheSerializedPropertiesOfAStyledElementAreWrittenAsCodeThatRecreatesThem()
 		{
 			RectangleShape shape = new RectangleShape(new RectangleF(10, 20, 30, 40), new PenStyle(Color.Red, 3),
 				new LinearGradientBrushStyle(new RectangleF(0, 0, 1, 1), BrushBoundsType.Relative, Color.White, Color.Blue, 45, true));
