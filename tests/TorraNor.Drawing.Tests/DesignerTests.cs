@@ -147,7 +147,7 @@ namespace TorraNor.Drawing.Tests
 				for (int i = 0; i <= 5; i++)
 				{
 					Point p = View.PointToScreen(Device(x1 + (x2 - x1) * Math.Min(i, 4) / 4, y1 + (y2 - y1) * Math.Min(i, 4) / 4));
-					DragEventArgs e = new DragEventArgs(data, ctrl ? 9 : 1, p.X, p.Y, DragDropEffects.Copy | DragDropEffects.Move, effect);
+					DragEventArgs e = new DragEventArgs(data, ctrl ? KeyState.LeftMouse | KeyState.Control : KeyState.LeftMouse, p.X, p.Y, DragDropEffects.Copy | DragDropEffects.Move, effect);
 					Send(i == 0 ? "OnDragEnter" : i < 5 ? "OnDragOver" : "OnDragDrop", e);
 					effect = e.Effect;
 				}
