@@ -716,10 +716,10 @@ namespace TorraNor.Drawing.Tests
 		{
 			using (Designer d = new Designer())
 			{
-				Control v = d.View;
-				int t = d.Root.Grid.RulerThickness;
-				Vector middle = new Vector(t + (v.ClientSize.Width - t - v.Controls.OfType<VScrollBar>().Single().Width) / 2f,
-					t + (v.ClientSize.Height - t - v.Controls.OfType<HScrollBar>().Single().Height) / 2f);
+				Control view = d.View;
+				int ruler = d.Root.Grid.RulerThickness;
+				Vector middle = new Vector(ruler + (view.ClientSize.Width - ruler - view.Controls.OfType<VScrollBar>().Single().Width) / 2f,
+					ruler + (view.ClientSize.Height - ruler - view.Controls.OfType<HScrollBar>().Single().Height) / 2f);
 				Vector p = d.Root.PointDeviceToPicture(middle);
 				d.Host.Exec(ControlID.ZoomIn, null);
 				Assert.True((d.Root.PointPictureToDevice(p) - middle).Length < 0.01, "moved to " + d.Root.PointPictureToDevice(p));

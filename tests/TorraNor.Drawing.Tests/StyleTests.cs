@@ -236,10 +236,10 @@ namespace TorraNor.Drawing.Tests
 		[Fact]
 		public void BrushStyleUnionLetsTheChildWinAndMultipliesOpacity()
 		{
-			BrushStyle u = new SolidBrushStyle(Color.Blue, 0.5f).Union(new SolidBrushStyle(Color.Red, 0.5f));
-			Assert.True(u.Equivalent(new SolidBrushStyle(Color.Blue, 0.25f)));
-			u = new SolidBrushStyle(0.5f).Union(new SolidBrushStyle(Color.Red));
-			Assert.True(u.Equivalent(new SolidBrushStyle(Color.Red, 0.5f)));
+			BrushStyle union = new SolidBrushStyle(Color.Blue, 0.5f).Union(new SolidBrushStyle(Color.Red, 0.5f));
+			Assert.True(union.Equivalent(new SolidBrushStyle(Color.Blue, 0.25f)));
+			union = new SolidBrushStyle(0.5f).Union(new SolidBrushStyle(Color.Red));
+			Assert.True(union.Equivalent(new SolidBrushStyle(Color.Red, 0.5f)));
 
 			HatchBrushStyle hatch = new HatchBrushStyle(HatchStyle.Cross, Color.Blue, Color.Yellow);
 			Assert.True(new SolidBrushStyle().Union(hatch).Equivalent(hatch));
