@@ -343,8 +343,7 @@ namespace TorraNor.Drawing.Example
 			{
 				ToolStripButton button = new ToolStripButton(id.ToString());
 				button.Tag = id;
-				ControlID controlID = id;
-				button.Click += delegate { Exec(controlID, null); };
+				button.Click += delegate { Exec(id, null); };
 				commandBar.Items.Add(button);
 			}
 			zoomBox.Items.AddRange(zoomEntries);

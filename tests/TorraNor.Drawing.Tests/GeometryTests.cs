@@ -68,8 +68,7 @@ namespace TorraNor.Drawing.Tests
 			ScalingTranslation st = new ScalingTranslation(from, to);
 			Near(new Vector(-5, 0), st.TransformPoint(new Vector(10, 20)));
 			Near(new Vector(195, 25), st.TransformPoint(new Vector(110, 70)));
-			RectangleF mapped = new FMatrix(st).TransformRectangle(from);
-			Assert.Equal(to, mapped);
+			Assert.Equal(to, new FMatrix(st).TransformRectangle(from));
 		}
 
 		[Fact]
