@@ -112,9 +112,9 @@ namespace TorraNor.Drawing.Properties {
 			if (value == null)
 				return;
 			if (count == entries.Length) {
-				Entry[] temp = new Entry[2 * entries.Length];
-				Array.Copy(entries, 0, temp, 0, count);
-				entries = temp;
+				Entry[] newEntries = new Entry[2 * entries.Length];
+				Array.Copy(entries, 0, newEntries, 0, count);
+				entries = newEntries;
 			}
 			entries[count++] = new Entry(key, value);
 		}

@@ -20,9 +20,9 @@ namespace TorraNor.Drawing.Properties {
 		}
 
 		public static PropertyBase CreateDefault(int key) {
-			System.ICloneable c = templates[key] as System.ICloneable;
-			if (c != null)
-				return (PropertyBase) c.Clone();
+			System.ICloneable template = templates[key] as System.ICloneable;
+			if (template != null)
+				return (PropertyBase) template.Clone();
 			return null;
 		}
 

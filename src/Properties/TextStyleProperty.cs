@@ -29,12 +29,12 @@ namespace TorraNor.Drawing.Properties {
 		/// <summary>
 		/// Creates a new <see cref="TextStyleProperty"/> as a copy of the specified <see cref="TextStyle"/>.
 		/// </summary>
-		/// <param name="textStype">
+		/// <param name="textStyle">
 		/// A <see cref="TextStyle"/> to initialize the new instance from.
 		/// </param>
 		//*/
-		public TextStyleProperty(TextStyle textStype):
-				base(textStype) {
+		public TextStyleProperty(TextStyle textStyle):
+				base(textStyle) {
 		}
 
 

@@ -336,12 +336,12 @@ namespace TorraNor.Drawing.Properties
 			}
 		}
 
-		private void AddExposedRectangles(Size os, Size ns)
+		private void AddExposedRectangles(Size oldSize, Size newSize)
 		{
-			if (ns.Width > os.Width)
-				UnionClipRegion(new Rectangle(os.Width, 0, ns.Width - os.Width, ns.Height));
-			if (ns.Height > os.Height)
-				UnionClipRegion(new Rectangle(0, os.Height, ns.Width, ns.Height - os.Height));
+			if (newSize.Width > oldSize.Width)
+				UnionClipRegion(new Rectangle(oldSize.Width, 0, newSize.Width - oldSize.Width, newSize.Height));
+			if (newSize.Height > oldSize.Height)
+				UnionClipRegion(new Rectangle(0, oldSize.Height, newSize.Width, newSize.Height - oldSize.Height));
 		}
 
 		public void SetClipRectangles(Rectangle eraseClip, Rectangle drawClip)
