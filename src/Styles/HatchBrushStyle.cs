@@ -394,16 +394,16 @@ namespace TorraNor.Drawing.Styles {
 		/// <param name="brushStyle">The BrushStyle to compare.</param>
 		/// <returns><c>true</c> if they have the same value, <c>false</c> otherwise.</returns>
 		public override bool Equivalent(BrushStyle brushStyle) {
-			HatchBrushStyle s = brushStyle as HatchBrushStyle;
-			if (s == null) return false;
-			if (s.HatchStyleIsSet != HatchStyleIsSet) return false;
-			if (HatchStyleIsSet && s.HatchStyle != hatchStyle) return false;
-			if (s.ForegroundColorIsSet != ForegroundColorIsSet) return false;
-			if (ForegroundColorIsSet && !ColorUtility.EqualRGB(s.ForegroundColor, foregroundColor)) return false;
-			if (s.BackgroundColorIsSet != BackgroundColorIsSet) return false;
-			if (BackgroundColorIsSet && !ColorUtility.EqualRGB(s.BackgroundColor, backgroundColor)) return false;
-			if (s.ForegroundOpacity != ForegroundOpacity) return false;
-			if (s.BackgroundOpacity != BackgroundOpacity) return false;
+			HatchBrushStyle hatch = brushStyle as HatchBrushStyle;
+			if (hatch == null) return false;
+			if (hatch.HatchStyleIsSet != HatchStyleIsSet) return false;
+			if (HatchStyleIsSet && hatch.HatchStyle != hatchStyle) return false;
+			if (hatch.ForegroundColorIsSet != ForegroundColorIsSet) return false;
+			if (ForegroundColorIsSet && !ColorUtility.EqualRGB(hatch.ForegroundColor, foregroundColor)) return false;
+			if (hatch.BackgroundColorIsSet != BackgroundColorIsSet) return false;
+			if (BackgroundColorIsSet && !ColorUtility.EqualRGB(hatch.BackgroundColor, backgroundColor)) return false;
+			if (hatch.ForegroundOpacity != ForegroundOpacity) return false;
+			if (hatch.BackgroundOpacity != BackgroundOpacity) return false;
 			return true;
 		}
 

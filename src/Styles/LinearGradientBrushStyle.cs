@@ -525,44 +525,44 @@ namespace TorraNor.Drawing.Styles {
     }
 
     public override SubStyle Clone() {
-      LinearGradientBrushStyle s = new LinearGradientBrushStyle(this.GradientType) { bounds = this.bounds, BoundsType = this.BoundsType };
+      LinearGradientBrushStyle clone = new LinearGradientBrushStyle(this.GradientType) { bounds = this.bounds, BoundsType = this.BoundsType };
 
       if (this.AngleIsSet) {
-        s.Angle          = this.Angle;
-        s.ScaleableAngle = this.ScaleableAngle;
+        clone.Angle          = this.Angle;
+        clone.ScaleableAngle = this.ScaleableAngle;
       }
 
       if (this.FocusIsSet)
-        s.Focus = this.Focus;
+        clone.Focus = this.Focus;
 
       if (this.FocusScaleIsSet)
-        s.FocusScale = this.FocusScale;
+        clone.FocusScale = this.FocusScale;
 
       if (this.GammaCorrectionIsSet)
-        s.GammaCorrection = this.GammaCorrection;
+        clone.GammaCorrection = this.GammaCorrection;
 
       if (this.WrapModeIsSet)
-        s.WrapMode = this.WrapMode;
+        clone.WrapMode = this.WrapMode;
 
       if (this.ShouldSerializeBlendFactors())
-        this.BlendFactors.CopyTo(s.BlendFactors);
+        this.BlendFactors.CopyTo(clone.BlendFactors);
 
       if (this.ShouldSerializeGradientColors())
-        this.GradientColors.CopyTo(s.GradientColors);
+        this.GradientColors.CopyTo(clone.GradientColors);
 
       if (this.StartColorIsSet)
-        s.StartColor = this.StartColor;
+        clone.StartColor = this.StartColor;
 
       if (this.StartOpacityIsSet)
-        s.StartOpacity = this.StartOpacity;
+        clone.StartOpacity = this.StartOpacity;
 
       if (this.EndColorIsSet)
-        s.EndColor = this.EndColor;
+        clone.EndColor = this.EndColor;
 
       if (this.EndOpacityIsSet)
-        s.EndOpacity = this.EndOpacity;
+        clone.EndOpacity = this.EndOpacity;
 
-      return s;
+      return clone;
     }
 
     public override BrushStyle Union(BrushStyle s) {
@@ -575,61 +575,61 @@ namespace TorraNor.Drawing.Styles {
         return (BrushStyle)this.Clone();
 
       LinearGradientBrushStyle source = this.bounds == DefaultBounds ? linearBrush : this;
-      LinearGradientBrushStyle u = new LinearGradientBrushStyle(source.GradientType) { bounds = source.bounds, BoundsType = source.BoundsType };
+      LinearGradientBrushStyle result = new LinearGradientBrushStyle(source.GradientType) { bounds = source.bounds, BoundsType = source.BoundsType };
 
       if (this.AngleIsSet) {
-        u.Angle = this.Angle;
-        u.ScaleableAngle = this.ScaleableAngle;
+        result.Angle = this.Angle;
+        result.ScaleableAngle = this.ScaleableAngle;
       } 
       else if (linearBrush.AngleIsSet) {
-        u.Angle = linearBrush.Angle;
-        u.ScaleableAngle = linearBrush.ScaleableAngle;
+        result.Angle = linearBrush.Angle;
+        result.ScaleableAngle = linearBrush.ScaleableAngle;
       }
 
       if (this.FocusIsSet) 
-        u.Focus = this.Focus;
+        result.Focus = this.Focus;
       else if (linearBrush.FocusIsSet) 
-        u.Focus = linearBrush.Focus;
+        result.Focus = linearBrush.Focus;
 
       if (this.FocusScaleIsSet) 
-        u.FocusScale = this.FocusScale;
+        result.FocusScale = this.FocusScale;
       else if (linearBrush.FocusScaleIsSet) 
-        u.FocusScale = linearBrush.FocusScale;
+        result.FocusScale = linearBrush.FocusScale;
 
       if (this.GammaCorrectionIsSet) 
-        u.GammaCorrection = this.GammaCorrection;
+        result.GammaCorrection = this.GammaCorrection;
       else if (linearBrush.GammaCorrectionIsSet) 
-        u.GammaCorrection = linearBrush.GammaCorrection;
+        result.GammaCorrection = linearBrush.GammaCorrection;
 
       if (this.WrapModeIsSet) 
-        u.WrapMode = this.WrapMode;
+        result.WrapMode = this.WrapMode;
       else if (linearBrush.WrapModeIsSet) 
-        u.WrapMode = linearBrush.WrapMode;
+        result.WrapMode = linearBrush.WrapMode;
 
       if (this.ShouldSerializeBlendFactors()) 
-        this.BlendFactors.CopyTo(u.BlendFactors);
+        this.BlendFactors.CopyTo(result.BlendFactors);
       else if (linearBrush.ShouldSerializeBlendFactors()) 
-        linearBrush.BlendFactors.CopyTo(u.BlendFactors);
+        linearBrush.BlendFactors.CopyTo(result.BlendFactors);
 
       if (this.ShouldSerializeGradientColors()) 
-        this.GradientColors.CopyTo(u.GradientColors);
+        this.GradientColors.CopyTo(result.GradientColors);
       else if (linearBrush.ShouldSerializeGradientColors()) 
-        linearBrush.GradientColors.CopyTo(u.GradientColors);
+        linearBrush.GradientColors.CopyTo(result.GradientColors);
 
       if (this.StartColorIsSet) 
-        u.StartColor = this.StartColor;
+        result.StartColor = this.StartColor;
       else if (linearBrush.StartColorIsSet) 
-        u.StartColor = linearBrush.StartColor;
+        result.StartColor = linearBrush.StartColor;
 
       if (this.EndColorIsSet) 
-        u.EndColor = this.EndColor;
+        result.EndColor = this.EndColor;
       else if (linearBrush.EndColorIsSet) 
-        u.EndColor = linearBrush.EndColor;
+        result.EndColor = linearBrush.EndColor;
 
-      u.StartOpacity = this.StartOpacity * linearBrush.StartOpacity;
-      u.EndOpacity   = this.EndOpacity * linearBrush.EndOpacity;
+      result.StartOpacity = this.StartOpacity * linearBrush.StartOpacity;
+      result.EndOpacity   = this.EndOpacity * linearBrush.EndOpacity;
 
-      return u;
+      return result;
     }
 
     protected internal override void Intersect(SubStyle subStyle) {

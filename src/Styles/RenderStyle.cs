@@ -321,14 +321,14 @@ namespace TorraNor.Drawing.Styles {
 		/// </summary>
 		/// <param name="subStyle">The sub-style that is intersected with caller sub-style.</param>
 		protected internal override void Intersect(SubStyle subStyle) {
-			RenderStyle rs = (RenderStyle)subStyle;
-			if (!SmoothingModeIsSet || !rs.SmoothingModeIsSet || data.SmoothingMode != rs.SmoothingMode) {
+			RenderStyle renderStyle = (RenderStyle)subStyle;
+			if (!SmoothingModeIsSet || !renderStyle.SmoothingModeIsSet || data.SmoothingMode != renderStyle.SmoothingMode) {
 				ResetSmoothingMode();
 			}
-			if (!PixelOffsetModeIsSet || !rs.PixelOffsetModeIsSet || data.PixelOffsetMode != rs.PixelOffsetMode) {
+			if (!PixelOffsetModeIsSet || !renderStyle.PixelOffsetModeIsSet || data.PixelOffsetMode != renderStyle.PixelOffsetMode) {
 				ResetPixelOffsetMode();
 			}
-			if (!CompositingQualityIsSet || !rs.CompositingQualityIsSet || data.CompositingQuality != rs.CompositingQuality) {
+			if (!CompositingQualityIsSet || !renderStyle.CompositingQualityIsSet || data.CompositingQuality != renderStyle.CompositingQuality) {
 				ResetCompositingQuality();
 			}
 		}

@@ -220,11 +220,11 @@ namespace TorraNor.Drawing.Styles {
 		/// <param name="brushStyle">The BrushStyle to compare.</param>
 		/// <returns><c>true</c> if they have the same value, <c>false</c> otherwise.</returns>
 		public override bool Equivalent(BrushStyle brushStyle) {
-			SolidBrushStyle s = brushStyle as SolidBrushStyle;
-			if (s == null) return false;
-			if (s.ColorIsSet != ColorIsSet) return false;
-			if (ColorIsSet && !ColorUtility.EqualRGB(s.Color, color)) return false;
-			if (s.Opacity != Opacity) return false;
+			SolidBrushStyle solid = brushStyle as SolidBrushStyle;
+			if (solid == null) return false;
+			if (solid.ColorIsSet != ColorIsSet) return false;
+			if (ColorIsSet && !ColorUtility.EqualRGB(solid.Color, color)) return false;
+			if (solid.Opacity != Opacity) return false;
 			return true;
 		}
 

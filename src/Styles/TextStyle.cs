@@ -1066,82 +1066,82 @@ namespace TorraNor.Drawing.Styles
 		/// </remarks>
 		public TextStyle Union(TextStyle s)
 		{
-			TextStyle u = new TextStyle();
+			TextStyle result = new TextStyle();
 			
 			// Base class.
-			Union(s, u);
+			Union(s, result);
 
 			// Copy all properties specific to this object.
 			if (FaceNameIsSet)
 			{
-				u.FaceName = FaceName;
+				result.FaceName = FaceName;
 			}
 			else if (s.FaceNameIsSet)
 			{
-				u.FaceName = s.FaceName;
+				result.FaceName = s.FaceName;
 			}
 			if (SizeIsSet)
 			{
-				u.Size = Size;
+				result.Size = Size;
 			}
 			else if (s.SizeIsSet)
 			{
-				u.Size = s.Size;
+				result.Size = s.Size;
 			}
 			if (AlignmentIsSet)
 			{
-				u.Alignment = Alignment;
+				result.Alignment = Alignment;
 			}
 			else if (s.AlignmentIsSet)
 			{
-				u.Alignment = s.Alignment;
+				result.Alignment = s.Alignment;
 			}
-			u.Bold = s.Bold || Bold;
-			u.Italic = s.Italic || Italic;
-			u.Strikeout = s.Strikeout || Strikeout;
-			u.Underline = s.Underline || Underline;
+			result.Bold = s.Bold || Bold;
+			result.Italic = s.Italic || Italic;
+			result.Strikeout = s.Strikeout || Strikeout;
+			result.Underline = s.Underline || Underline;
 			if (LeftPaddingIsSet)
 			{
-				u.LeftPadding = LeftPadding;
+				result.LeftPadding = LeftPadding;
 			}
 			else if (s.LeftPaddingIsSet)
 			{
-				u.LeftPadding = s.LeftPadding;
+				result.LeftPadding = s.LeftPadding;
 			}
 			if (TopPaddingIsSet)
 			{
-				u.TopPadding = TopPadding;
+				result.TopPadding = TopPadding;
 			}
 			else if (s.TopPaddingIsSet)
 			{
-				u.TopPadding = s.TopPadding;
+				result.TopPadding = s.TopPadding;
 			}
 			if (RightPaddingIsSet)
 			{
-				u.RightPadding = RightPadding;
+				result.RightPadding = RightPadding;
 			}
 			else if (s.RightPaddingIsSet)
 			{
-				u.RightPadding = s.RightPadding;
+				result.RightPadding = s.RightPadding;
 			}
 			if (BottomPaddingIsSet)
 			{
-				u.BottomPadding = BottomPadding;
+				result.BottomPadding = BottomPadding;
 			}
 			else if (s.BottomPaddingIsSet)
 			{
-				u.BottomPadding = s.BottomPadding;
+				result.BottomPadding = s.BottomPadding;
 			}
 			if (RenderingHintIsSet)
 			{
-				u.RenderingHint = RenderingHint;
+				result.RenderingHint = RenderingHint;
 			}
 			else if (s.RenderingHintIsSet)
 			{
-				u.RenderingHint = s.RenderingHint;
+				result.RenderingHint = s.RenderingHint;
 			}
 			
-			return u;
+			return result;
 		}
 		
 		/// <summary>
@@ -1159,41 +1159,41 @@ namespace TorraNor.Drawing.Styles
 		{
 			base.Intersect(subStyle);
 
-			TextStyle s = (TextStyle)subStyle;
+			TextStyle textStyle = (TextStyle)subStyle;
 			
-			if (!FaceNameIsSet || !s.FaceNameIsSet || FaceName != s.FaceName)
+			if (!FaceNameIsSet || !textStyle.FaceNameIsSet || FaceName != textStyle.FaceName)
 			{
 				ResetFaceName();
 			}
-			if (!SizeIsSet || !s.SizeIsSet || Size != s.Size)
+			if (!SizeIsSet || !textStyle.SizeIsSet || Size != textStyle.Size)
 			{
 				ResetSize();
 			}
-			if (!AlignmentIsSet || !s.AlignmentIsSet || Alignment != s.Alignment)
+			if (!AlignmentIsSet || !textStyle.AlignmentIsSet || Alignment != textStyle.Alignment)
 			{
 				ResetAlignment();
 			}
-			Bold &= s.Bold;
-			Italic &= s.Italic;
-			Strikeout &= s.Strikeout;
-			Underline &= s.Underline;
-			if (!LeftPaddingIsSet || !s.LeftPaddingIsSet || LeftPadding != s.LeftPadding)
+			Bold &= textStyle.Bold;
+			Italic &= textStyle.Italic;
+			Strikeout &= textStyle.Strikeout;
+			Underline &= textStyle.Underline;
+			if (!LeftPaddingIsSet || !textStyle.LeftPaddingIsSet || LeftPadding != textStyle.LeftPadding)
 			{
 				ResetLeftPadding();
 			}
-			if (!TopPaddingIsSet || !s.TopPaddingIsSet || TopPadding != s.TopPadding)
+			if (!TopPaddingIsSet || !textStyle.TopPaddingIsSet || TopPadding != textStyle.TopPadding)
 			{
 				ResetTopPadding();
 			}
-			if (!RightPaddingIsSet || !s.RightPaddingIsSet || RightPadding != s.RightPadding)
+			if (!RightPaddingIsSet || !textStyle.RightPaddingIsSet || RightPadding != textStyle.RightPadding)
 			{
 				ResetRightPadding();
 			}
-			if (!BottomPaddingIsSet || !s.BottomPaddingIsSet || BottomPadding != s.BottomPadding)
+			if (!BottomPaddingIsSet || !textStyle.BottomPaddingIsSet || BottomPadding != textStyle.BottomPadding)
 			{
 				ResetBottomPadding();
 			}
-			if (!RenderingHintIsSet || !s.RenderingHintIsSet || RenderingHint != s.RenderingHint)
+			if (!RenderingHintIsSet || !textStyle.RenderingHintIsSet || RenderingHint != textStyle.RenderingHint)
 			{
 				ResetRenderingHint();
 			}
