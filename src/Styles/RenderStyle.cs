@@ -277,15 +277,14 @@ namespace TorraNor.Drawing.Styles {
 		public bool Equivalent(RenderStyle renderStyle) {
 			if (renderStyle == null) return false;
 
-			RenderStyle s = renderStyle;
-			if (SmoothingModeIsSet != s.SmoothingModeIsSet) return false;
-			if (SmoothingModeIsSet && SmoothingMode != s.SmoothingMode) return false;
+			if (SmoothingModeIsSet != renderStyle.SmoothingModeIsSet) return false;
+			if (SmoothingModeIsSet && SmoothingMode != renderStyle.SmoothingMode) return false;
 
-			if (PixelOffsetModeIsSet != s.PixelOffsetModeIsSet) return false;
-			if (PixelOffsetModeIsSet && PixelOffsetMode != s.PixelOffsetMode) return false;
+			if (PixelOffsetModeIsSet != renderStyle.PixelOffsetModeIsSet) return false;
+			if (PixelOffsetModeIsSet && PixelOffsetMode != renderStyle.PixelOffsetMode) return false;
 
-			if (CompositingQualityIsSet != s.CompositingQualityIsSet) return false;
-			if (CompositingQualityIsSet && CompositingQuality != s.CompositingQuality) return false;
+			if (CompositingQualityIsSet != renderStyle.CompositingQualityIsSet) return false;
+			if (CompositingQualityIsSet && CompositingQuality != renderStyle.CompositingQuality) return false;
 
 			return true;
 		}

@@ -970,80 +970,78 @@ namespace TorraNor.Drawing.Styles
 				return false;
 			}
 
-			TextStyle s = textStyle;
-			
 			// Test base class members.
-			if (!base.Equivalent(s))
+			if (!base.Equivalent(textStyle))
 			{
 				return false;
 			}
 
 			// Test specific members.
-			if (FaceNameIsSet != s.FaceNameIsSet)
+			if (FaceNameIsSet != textStyle.FaceNameIsSet)
 			{
 				return false;
 			}
-			if (FaceNameIsSet && FaceName != s.FaceName)
+			if (FaceNameIsSet && FaceName != textStyle.FaceName)
 			{
 				return false;
 			}
-			if (SizeIsSet != s.SizeIsSet)
+			if (SizeIsSet != textStyle.SizeIsSet)
 			{
 				return false;
 			}
-			if (SizeIsSet && Size != s.Size)
+			if (SizeIsSet && Size != textStyle.Size)
 			{
 				return false;
 			}
-			if (AlignmentIsSet != s.AlignmentIsSet)
+			if (AlignmentIsSet != textStyle.AlignmentIsSet)
 			{
 				return false;
 			}
-			if (AlignmentIsSet && Alignment != s.Alignment)
+			if (AlignmentIsSet && Alignment != textStyle.Alignment)
 			{
 				return false;
 			}
-			if (FontStyle != s.FontStyle)
+			if (FontStyle != textStyle.FontStyle)
 			{
 				return false;
 			}
-			if (LeftPaddingIsSet != s.LeftPaddingIsSet)
+			if (LeftPaddingIsSet != textStyle.LeftPaddingIsSet)
 			{
 				return false;
 			}
-			if (LeftPaddingIsSet && LeftPadding != s.LeftPadding)
+			if (LeftPaddingIsSet && LeftPadding != textStyle.LeftPadding)
 			{
 				return false;
 			}
-			if (TopPaddingIsSet != s.TopPaddingIsSet)
+			if (TopPaddingIsSet != textStyle.TopPaddingIsSet)
 			{
 				return false;
 			}
-			if (TopPaddingIsSet && TopPadding != s.TopPadding)
+			if (TopPaddingIsSet && TopPadding != textStyle.TopPadding)
 			{
 				return false;
 			}
-			if (RightPaddingIsSet != s.RightPaddingIsSet)
+			if (RightPaddingIsSet != textStyle.RightPaddingIsSet)
 			{
 				return false;
 			}
-			if (RightPaddingIsSet && RightPadding != s.RightPadding)
+			if (RightPaddingIsSet && RightPadding != textStyle.RightPadding)
 			{
 				return false;
 			}
-			if (BottomPaddingIsSet != s.BottomPaddingIsSet)
+			if (BottomPaddingIsSet != textStyle.BottomPaddingIsSet)
 			{
 				return false;
 			}
-			if (BottomPaddingIsSet && BottomPadding != s.BottomPadding)
+			if (BottomPaddingIsSet && BottomPadding != textStyle.BottomPadding)
 			{
 				return false;
 			}
-			if (RenderingHintIsSet != s.RenderingHintIsSet)
+			if (RenderingHintIsSet != textStyle.RenderingHintIsSet)
 			{
 				return false;
 			}
-			if (RenderingHintIsSet && RenderingHint != s.RenderingHint)
+			if (RenderingHintIsSet && RenderingHint != textStyle.RenderingHint)
 			{
 				return false;
 			}
