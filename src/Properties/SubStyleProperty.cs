@@ -27,7 +27,7 @@ namespace TorraNor.Drawing.Properties {
 		}
 
 		protected void SetSubStyle(SubStyle value) {
-			if ((object) value == (object) subStyle)
+			if (value == subStyle)
 				return;
 			if (subStyle != null)
 				subStyle.Parent = null;

@@ -256,7 +256,7 @@ namespace TorraNor.Drawing.Styles {
       }
 
       set {
-        Check.Argument(value >= (float)0.0 && value <= (float)1.0, "value", "Focus must be a number between 0 and 1.");
+        Check.Argument(value >= 0f && value <= 1f, "value", "Focus must be a number between 0 and 1.");
 
         bool changed = false;
 
@@ -292,7 +292,7 @@ namespace TorraNor.Drawing.Styles {
       }
 
       set {
-        Check.Argument(value >= (float)0.0 && value <= (float)1.0, "value", "FocusScale must be a number between 0 and 1.");
+        Check.Argument(value >= 0f && value <= 1f, "value", "FocusScale must be a number between 0 and 1.");
 
         bool changed = false;
 
@@ -516,8 +516,8 @@ namespace TorraNor.Drawing.Styles {
 
     public const GradientType DefaultGradientType = GradientType.TwoColor;
     private const WrapMode DefaultWrapMode = WrapMode.Tile;
-    private const float DefaultFocus = (float)0.5;
-    private const float DefaultFocusScale = (float)1.0;
+    private const float DefaultFocus = 0.5f;
+    private const float DefaultFocusScale = 1f;
     public static readonly RectangleF DefaultBounds = new RectangleF(0,0,0,0);
 
     internal void ChildChanged() {

@@ -480,7 +480,7 @@ namespace TorraNor.Drawing.Styles {
             if (penStyle == null)
                 return false;
 
-            PenStyle other = (PenStyle)penStyle;
+            PenStyle other = penStyle;
 
             if (!base.Equivalent(other))
                 return false;
@@ -745,7 +745,7 @@ namespace TorraNor.Drawing.Styles {
 
         void Reset(Properties property) {
             if ((SetFlags & property) != 0) {
-                SetFlags = (Properties)(SetFlags & ~property);
+                SetFlags = SetFlags & ~property;
                 PropertyChanged(property);
             }
         }

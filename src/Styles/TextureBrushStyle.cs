@@ -80,7 +80,7 @@ namespace TorraNor.Drawing.Styles {
 	return image;
       }
       set {
-	if (((object) value) != ((object) image)) {
+	if (value != image) {
 	  image = value;
 	  ImageChanged();
 	  OnChanged(ChangeType.Display);
