@@ -20,12 +20,12 @@ namespace TorraNor.Drawing.Styles {
 
         static Section  alignmentSection  = BitVector32.CreateSection(4);
         static Section  dashStyleSection  = BitVector32.CreateSection(5, alignmentSection);
-        static Section  startCapSection   = BitVector32.CreateSection(9, dashStyleSection);
-        static Section  endCapSection     = BitVector32.CreateSection(9, startCapSection);
+        static Section  startCapSection   = BitVector32.CreateSection((short)LineCapData.Max, dashStyleSection);
+        static Section  endCapSection     = BitVector32.CreateSection((short)LineCapData.Max, startCapSection);
         static Section  dashCapSection    = BitVector32.CreateSection(3, endCapSection);
         static Section  transformWidthSection = BitVector32.CreateSection(1, dashCapSection);
         static Section  lineJoinSection   = BitVector32.CreateSection(3, transformWidthSection);
-        static Section  setFlagsSection   = BitVector32.CreateSection(0x200, lineJoinSection);
+        static Section  setFlagsSection   = BitVector32.CreateSection((short)Properties.Max, lineJoinSection);
         [Flags] enum Properties {
             None                = 0x00000000,
             Width               = 0x00000001,
