@@ -277,15 +277,14 @@ namespace TorraNor.Drawing.Styles {
 		public bool Equivalent(RenderStyle renderStyle) {
 			if (renderStyle == null) return false;
 
-			RenderStyle s = renderStyle;
-			if (SmoothingModeIsSet != s.SmoothingModeIsSet) return false;
-			if (SmoothingModeIsSet && SmoothingMode != s.SmoothingMode) return false;
+			if (SmoothingModeIsSet != renderStyle.SmoothingModeIsSet) return false;
+			if (SmoothingModeIsSet && SmoothingMode != renderStyle.SmoothingMode) return false;
 
-			if (PixelOffsetModeIsSet != s.PixelOffsetModeIsSet) return false;
-			if (PixelOffsetModeIsSet && PixelOffsetMode != s.PixelOffsetMode) return false;
+			if (PixelOffsetModeIsSet != renderStyle.PixelOffsetModeIsSet) return false;
+			if (PixelOffsetModeIsSet && PixelOffsetMode != renderStyle.PixelOffsetMode) return false;
 
-			if (CompositingQualityIsSet != s.CompositingQualityIsSet) return false;
-			if (CompositingQualityIsSet && CompositingQuality != s.CompositingQuality) return false;
+			if (CompositingQualityIsSet != renderStyle.CompositingQualityIsSet) return false;
+			if (CompositingQualityIsSet && CompositingQuality != renderStyle.CompositingQuality) return false;
 
 			return true;
 		}
@@ -321,14 +320,14 @@ namespace TorraNor.Drawing.Styles {
 		/// </summary>
 		/// <param name="subStyle">The sub-style that is intersected with caller sub-style.</param>
 		protected internal override void Intersect(SubStyle subStyle) {
-			RenderStyle rs = (RenderStyle)subStyle;
-			if (!SmoothingModeIsSet || !rs.SmoothingModeIsSet || data.SmoothingMode != rs.SmoothingMode) {
+			RenderStyle renderStyle = (RenderStyle)subStyle;
+			if (!SmoothingModeIsSet || !renderStyle.SmoothingModeIsSet || data.SmoothingMode != renderStyle.SmoothingMode) {
 				ResetSmoothingMode();
 			}
-			if (!PixelOffsetModeIsSet || !rs.PixelOffsetModeIsSet || data.PixelOffsetMode != rs.PixelOffsetMode) {
+			if (!PixelOffsetModeIsSet || !renderStyle.PixelOffsetModeIsSet || data.PixelOffsetMode != renderStyle.PixelOffsetMode) {
 				ResetPixelOffsetMode();
 			}
-			if (!CompositingQualityIsSet || !rs.CompositingQualityIsSet || data.CompositingQuality != rs.CompositingQuality) {
+			if (!CompositingQualityIsSet || !renderStyle.CompositingQualityIsSet || data.CompositingQuality != renderStyle.CompositingQuality) {
 				ResetCompositingQuality();
 			}
 		}

@@ -970,80 +970,78 @@ namespace TorraNor.Drawing.Styles
 				return false;
 			}
 
-			TextStyle s = textStyle;
-			
 			// Test base class members.
-			if (!base.Equivalent(s))
+			if (!base.Equivalent(textStyle))
 			{
 				return false;
 			}
 
 			// Test specific members.
-			if (FaceNameIsSet != s.FaceNameIsSet)
+			if (FaceNameIsSet != textStyle.FaceNameIsSet)
 			{
 				return false;
 			}
-			if (FaceNameIsSet && FaceName != s.FaceName)
+			if (FaceNameIsSet && FaceName != textStyle.FaceName)
 			{
 				return false;
 			}
-			if (SizeIsSet != s.SizeIsSet)
+			if (SizeIsSet != textStyle.SizeIsSet)
 			{
 				return false;
 			}
-			if (SizeIsSet && Size != s.Size)
+			if (SizeIsSet && Size != textStyle.Size)
 			{
 				return false;
 			}
-			if (AlignmentIsSet != s.AlignmentIsSet)
+			if (AlignmentIsSet != textStyle.AlignmentIsSet)
 			{
 				return false;
 			}
-			if (AlignmentIsSet && Alignment != s.Alignment)
+			if (AlignmentIsSet && Alignment != textStyle.Alignment)
 			{
 				return false;
 			}
-			if (FontStyle != s.FontStyle)
+			if (FontStyle != textStyle.FontStyle)
 			{
 				return false;
 			}
-			if (LeftPaddingIsSet != s.LeftPaddingIsSet)
+			if (LeftPaddingIsSet != textStyle.LeftPaddingIsSet)
 			{
 				return false;
 			}
-			if (LeftPaddingIsSet && LeftPadding != s.LeftPadding)
+			if (LeftPaddingIsSet && LeftPadding != textStyle.LeftPadding)
 			{
 				return false;
 			}
-			if (TopPaddingIsSet != s.TopPaddingIsSet)
+			if (TopPaddingIsSet != textStyle.TopPaddingIsSet)
 			{
 				return false;
 			}
-			if (TopPaddingIsSet && TopPadding != s.TopPadding)
+			if (TopPaddingIsSet && TopPadding != textStyle.TopPadding)
 			{
 				return false;
 			}
-			if (RightPaddingIsSet != s.RightPaddingIsSet)
+			if (RightPaddingIsSet != textStyle.RightPaddingIsSet)
 			{
 				return false;
 			}
-			if (RightPaddingIsSet && RightPadding != s.RightPadding)
+			if (RightPaddingIsSet && RightPadding != textStyle.RightPadding)
 			{
 				return false;
 			}
-			if (BottomPaddingIsSet != s.BottomPaddingIsSet)
+			if (BottomPaddingIsSet != textStyle.BottomPaddingIsSet)
 			{
 				return false;
 			}
-			if (BottomPaddingIsSet && BottomPadding != s.BottomPadding)
+			if (BottomPaddingIsSet && BottomPadding != textStyle.BottomPadding)
 			{
 				return false;
 			}
-			if (RenderingHintIsSet != s.RenderingHintIsSet)
+			if (RenderingHintIsSet != textStyle.RenderingHintIsSet)
 			{
 				return false;
 			}
-			if (RenderingHintIsSet && RenderingHint != s.RenderingHint)
+			if (RenderingHintIsSet && RenderingHint != textStyle.RenderingHint)
 			{
 				return false;
 			}
@@ -1066,82 +1064,82 @@ namespace TorraNor.Drawing.Styles
 		/// </remarks>
 		public TextStyle Union(TextStyle s)
 		{
-			TextStyle u = new TextStyle();
+			TextStyle result = new TextStyle();
 			
 			// Base class.
-			Union(s, u);
+			Union(s, result);
 
 			// Copy all properties specific to this object.
 			if (FaceNameIsSet)
 			{
-				u.FaceName = FaceName;
+				result.FaceName = FaceName;
 			}
 			else if (s.FaceNameIsSet)
 			{
-				u.FaceName = s.FaceName;
+				result.FaceName = s.FaceName;
 			}
 			if (SizeIsSet)
 			{
-				u.Size = Size;
+				result.Size = Size;
 			}
 			else if (s.SizeIsSet)
 			{
-				u.Size = s.Size;
+				result.Size = s.Size;
 			}
 			if (AlignmentIsSet)
 			{
-				u.Alignment = Alignment;
+				result.Alignment = Alignment;
 			}
 			else if (s.AlignmentIsSet)
 			{
-				u.Alignment = s.Alignment;
+				result.Alignment = s.Alignment;
 			}
-			u.Bold = s.Bold || Bold;
-			u.Italic = s.Italic || Italic;
-			u.Strikeout = s.Strikeout || Strikeout;
-			u.Underline = s.Underline || Underline;
+			result.Bold = s.Bold || Bold;
+			result.Italic = s.Italic || Italic;
+			result.Strikeout = s.Strikeout || Strikeout;
+			result.Underline = s.Underline || Underline;
 			if (LeftPaddingIsSet)
 			{
-				u.LeftPadding = LeftPadding;
+				result.LeftPadding = LeftPadding;
 			}
 			else if (s.LeftPaddingIsSet)
 			{
-				u.LeftPadding = s.LeftPadding;
+				result.LeftPadding = s.LeftPadding;
 			}
 			if (TopPaddingIsSet)
 			{
-				u.TopPadding = TopPadding;
+				result.TopPadding = TopPadding;
 			}
 			else if (s.TopPaddingIsSet)
 			{
-				u.TopPadding = s.TopPadding;
+				result.TopPadding = s.TopPadding;
 			}
 			if (RightPaddingIsSet)
 			{
-				u.RightPadding = RightPadding;
+				result.RightPadding = RightPadding;
 			}
 			else if (s.RightPaddingIsSet)
 			{
-				u.RightPadding = s.RightPadding;
+				result.RightPadding = s.RightPadding;
 			}
 			if (BottomPaddingIsSet)
 			{
-				u.BottomPadding = BottomPadding;
+				result.BottomPadding = BottomPadding;
 			}
 			else if (s.BottomPaddingIsSet)
 			{
-				u.BottomPadding = s.BottomPadding;
+				result.BottomPadding = s.BottomPadding;
 			}
 			if (RenderingHintIsSet)
 			{
-				u.RenderingHint = RenderingHint;
+				result.RenderingHint = RenderingHint;
 			}
 			else if (s.RenderingHintIsSet)
 			{
-				u.RenderingHint = s.RenderingHint;
+				result.RenderingHint = s.RenderingHint;
 			}
 			
-			return u;
+			return result;
 		}
 		
 		/// <summary>
@@ -1159,41 +1157,41 @@ namespace TorraNor.Drawing.Styles
 		{
 			base.Intersect(subStyle);
 
-			TextStyle s = (TextStyle)subStyle;
+			TextStyle textStyle = (TextStyle)subStyle;
 			
-			if (!FaceNameIsSet || !s.FaceNameIsSet || FaceName != s.FaceName)
+			if (!FaceNameIsSet || !textStyle.FaceNameIsSet || FaceName != textStyle.FaceName)
 			{
 				ResetFaceName();
 			}
-			if (!SizeIsSet || !s.SizeIsSet || Size != s.Size)
+			if (!SizeIsSet || !textStyle.SizeIsSet || Size != textStyle.Size)
 			{
 				ResetSize();
 			}
-			if (!AlignmentIsSet || !s.AlignmentIsSet || Alignment != s.Alignment)
+			if (!AlignmentIsSet || !textStyle.AlignmentIsSet || Alignment != textStyle.Alignment)
 			{
 				ResetAlignment();
 			}
-			Bold &= s.Bold;
-			Italic &= s.Italic;
-			Strikeout &= s.Strikeout;
-			Underline &= s.Underline;
-			if (!LeftPaddingIsSet || !s.LeftPaddingIsSet || LeftPadding != s.LeftPadding)
+			Bold &= textStyle.Bold;
+			Italic &= textStyle.Italic;
+			Strikeout &= textStyle.Strikeout;
+			Underline &= textStyle.Underline;
+			if (!LeftPaddingIsSet || !textStyle.LeftPaddingIsSet || LeftPadding != textStyle.LeftPadding)
 			{
 				ResetLeftPadding();
 			}
-			if (!TopPaddingIsSet || !s.TopPaddingIsSet || TopPadding != s.TopPadding)
+			if (!TopPaddingIsSet || !textStyle.TopPaddingIsSet || TopPadding != textStyle.TopPadding)
 			{
 				ResetTopPadding();
 			}
-			if (!RightPaddingIsSet || !s.RightPaddingIsSet || RightPadding != s.RightPadding)
+			if (!RightPaddingIsSet || !textStyle.RightPaddingIsSet || RightPadding != textStyle.RightPadding)
 			{
 				ResetRightPadding();
 			}
-			if (!BottomPaddingIsSet || !s.BottomPaddingIsSet || BottomPadding != s.BottomPadding)
+			if (!BottomPaddingIsSet || !textStyle.BottomPaddingIsSet || BottomPadding != textStyle.BottomPadding)
 			{
 				ResetBottomPadding();
 			}
-			if (!RenderingHintIsSet || !s.RenderingHintIsSet || RenderingHint != s.RenderingHint)
+			if (!RenderingHintIsSet || !textStyle.RenderingHintIsSet || RenderingHint != textStyle.RenderingHint)
 			{
 				ResetRenderingHint();
 			}
