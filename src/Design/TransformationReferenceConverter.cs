@@ -85,7 +85,7 @@ namespace TorraNor.Drawing.Design {
 						return new InstanceDescriptor(methodInfo, new object[] { reference.Location.X, reference.Location.Y });
 					}
 					else {
-						string field = ((Enum) reference.Type).ToString();
+						string field = reference.Type.ToString();
 						FieldInfo fieldInfo = typeOfThis.GetField(field);
 						return new InstanceDescriptor(fieldInfo, null);
 					}

@@ -187,7 +187,7 @@ namespace TorraNor.Drawing.Design.States
 
 							// set the fill attribute
 							if (element is Shape && !item.Filled) {
-                                properties["DrawAction"].SetValue((Shape)element, ShapeDrawAction.Edge);
+                                properties["DrawAction"].SetValue(element, ShapeDrawAction.Edge);
 							}
 						}
 					}

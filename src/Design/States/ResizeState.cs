@@ -72,9 +72,9 @@ namespace TorraNor.Drawing.Design.States
 		protected override void RestoreProperties(Element e, int index)
 		{
 			base.RestoreProperties (e, index);
-			e.Bounds = (RectangleF) d.OriginalBounds[index];
+			e.Bounds = d.OriginalBounds[index];
 			e.TransformationReference =
-				(TransformationReference) d.OriginalReferences[index];
+				d.OriginalReferences[index];
 		}
 
 		public override void MouseMoveLeft(Point point)

@@ -77,7 +77,7 @@ namespace TorraNor.Drawing.Design.States
 			int i = 0;
 			foreach (Element e in d.SelectedElements)
 			{
-				e.Transformation = (Transformation) d.OriginalTransforms[ i++ ];
+				e.Transformation = d.OriginalTransforms[ i++ ];
 				RotateElement(e);
 			}
 

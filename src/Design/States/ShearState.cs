@@ -86,7 +86,7 @@ namespace TorraNor.Drawing.Design.States
 			int i = 0;
 			foreach (Element e in d.SelectedElements)
 			{
-				e.Transformation = (Transformation) d.OriginalTransforms[ i++ ];
+				e.Transformation = d.OriginalTransforms[ i++ ];
 				ShearElement(e);
 			}
 
