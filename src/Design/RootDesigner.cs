@@ -1012,7 +1012,7 @@ namespace TorraNor.Drawing.Design
 		[DesignOnly(true)]
 		[Category("Grid")]
 		[Description("Number of minor grid lines between each major line, plus one.")]
-		[DefaultValue(10)]
+		[DefaultValue(Grid.DefaultMinorLineCount)]
 		public int MinorLineCount
 		{
 			get

@@ -225,7 +225,7 @@ namespace TorraNor.Drawing.Design.States
 					drgevent.Effect = DragDropEffects.None;
 			} else if ((drgevent.Effect & (DragDropEffects.Copy | DragDropEffects.Move)) != 0) {
 				// 8 is the state of the CTRL key
-				if ((drgevent.KeyState & 8) != 0)
+				if ((drgevent.KeyState & KeyState.Control) != 0)
 					SetDragEffect(drgevent, DragDropEffects.Copy);
 				else
 					SetDragEffect(drgevent, DragDropEffects.Move);
