@@ -205,7 +205,7 @@ namespace TorraNor.Drawing.Design {
 
         public void Draw(DrawEventArgs e) {
             FMatrix m = e.Picture.GetChildToDeviceMatrix();
-            bool redraw = SetMinumumBufferSize(e.ClipRectangle.Size) ||
+            bool redraw = SetMinimumBufferSize(e.ClipRectangle.Size) ||
                      m != this.lastMatrix ||
                      this.changed;
             if (redraw) {
@@ -425,7 +425,7 @@ namespace TorraNor.Drawing.Design {
             p.AddLine(x1, y1, x2, y2);
         }
 
-        private bool SetMinumumBufferSize(Size value) {
+        private bool SetMinimumBufferSize(Size value) {
             if (this.buffer != null && value.Width <= this.bufferSize.Width && value.Height <= this.bufferSize.Height)
                 return false;
             if (value.Width == 0 || value.Height == 0)

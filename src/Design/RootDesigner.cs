@@ -1343,7 +1343,7 @@ namespace TorraNor.Drawing.Design
 					command.Enabled = true;
 					break;
 				default:
-					currentState.CommmandStatus(command);
+					currentState.CommandStatus(command);
 					break;
 			}
 		}

@@ -72,7 +72,7 @@ namespace TorraNor.Drawing.Design.States
 		/// <summary>
 		/// If we're in editing mode, enable clicking the Struce Drawing mode again to turn off creation.
 		/// </summary>
-		public override void CommmandStatus(CustomCommand command)
+		public override void CommandStatus(CustomCommand command)
 		{
 			if (editing && command.ControlID == ControlID.RootMode)
 			{
@@ -80,7 +80,7 @@ namespace TorraNor.Drawing.Design.States
 				return;
 			}
 			
-			base.CommmandStatus(command);
+			base.CommandStatus(command);
 		}
 		
 		/// <summary>

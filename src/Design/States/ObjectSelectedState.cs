@@ -60,7 +60,7 @@ namespace TorraNor.Drawing.Design.States
 		/*
 		 * Group EditCommand methods
 		 */
-		public override void CommmandStatus(CustomCommand command)
+		public override void CommandStatus(CustomCommand command)
 		{
 			switch (command.ControlID)
 			{
@@ -94,7 +94,7 @@ namespace TorraNor.Drawing.Design.States
 
 				default:
 				{
-					base.CommmandStatus (command);
+					base.CommandStatus (command);
 					break;
 				}
 			}

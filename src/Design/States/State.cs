@@ -173,7 +173,7 @@ namespace TorraNor.Drawing.Design.States
         /// <summary>
         /// Raises the <see cref="CustomCommand.CommandStatus"/> event.
         /// </summary>
-        public virtual void CommmandStatus(CustomCommand command) {
+        public virtual void CommandStatus(CustomCommand command) {
             command.Enabled = false;
         }
 
