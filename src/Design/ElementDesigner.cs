@@ -192,10 +192,10 @@ namespace TorraNor.Drawing.Design
 				if (value.Type == TransformationReferenceType.Absolute &&
 					Element.TransformationReference.Type == TransformationReferenceType.Relative)
 				{
-					TransformationReference simpleReference = Element.TransformationReference;
+					TransformationReference reference = Element.TransformationReference;
 					RectangleF relative = Element.Bounds;
-					value.Location = relative.Location + new Vector(relative.Width * simpleReference.Location.X,
-						relative.Height * simpleReference.Location.Y);
+					value.Location = relative.Location + new Vector(relative.Width * reference.Location.X,
+						relative.Height * reference.Location.Y);
 				}
 
 				if (DesignerHost.InTransaction)

@@ -139,12 +139,12 @@ namespace TorraNor.Drawing.Design {
 
         internal void UnGroup() {
             ApplyTransformation();
-            Composite g = this.Group.Parent ;
+            Composite parent = this.Group.Parent ;
             RaiseComponentChanging("Elements") ;
-            RaiseComponentChanging(g, "Elements") ;
+            RaiseComponentChanging(parent, "Elements") ;
             this.Group.UnGroup();
             RaiseComponentChanged("Elements");
-            RaiseComponentChanged(g, "Elements");
+            RaiseComponentChanged(parent, "Elements");
             this.DesignerHost.DestroyComponent(this.Group);
         }
 

@@ -1145,13 +1145,13 @@ namespace TorraNor.Drawing.Design
 			base.PreFilterProperties(properties);
 
 			Type type = typeof(RootDesigner);
-			PropertyDescriptorCollection attributes = TypeDescriptor.GetProperties(type);
+			PropertyDescriptorCollection designerProperties = TypeDescriptor.GetProperties(type);
 			string[] names =
 				new string[] { "SerializeNames", "BackColor", "GridVisible", "GridColor", "GridSpacing", "MinorLineCount", "GridSnap" };
 
 			foreach (string name in names)
 			{
-				properties[name] = TypeDescriptor.CreateProperty(type, attributes[name]);
+				properties[name] = TypeDescriptor.CreateProperty(type, designerProperties[name]);
 			}
 
 			string[] pageNames = new string[] { "PageUnit", "PageScale" };
@@ -1404,9 +1404,9 @@ namespace TorraNor.Drawing.Design
 
 		private void ShowGrid(object sender, EventArgs e)
 		{
-			PropertyDescriptorCollection attributes =
+			PropertyDescriptorCollection properties =
 				TypeDescriptor.GetProperties(Picture);
-			PropertyDescriptor property = attributes["GridVisible"];
+			PropertyDescriptor property = properties["GridVisible"];
 
 			property.SetValue(Picture, !this.GridVisible);
 
@@ -1904,9 +1904,9 @@ namespace TorraNor.Drawing.Design
 			{
 				get
 				{
-					ICollection options = service.GetSelectedComponents();
+					ICollection selection = service.GetSelectedComponents();
 					int count = 0;
-					foreach (object obj in options)
+					foreach (object obj in selection)
 					{
 						if (obj is Element)
 							count++;

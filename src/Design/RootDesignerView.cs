@@ -644,8 +644,8 @@ namespace TorraNor.Drawing.Design
 
 			bool willEnclose = elements.Count > 1;
 			enclosingBounds = RectangleF.Empty;
-			float emin = 0f;
-			float smin = 0f;
+			float rotationAngle = 0f;
+			float shearAngle = 0f;
 			DesignerOperations allowed = DesignerOperations.All;
 			foreach (Element element in elements) {
 				if (element == this.Picture)
@@ -657,8 +657,8 @@ namespace TorraNor.Drawing.Design
 					enclosingBounds = UnionEnclosingBounds(enclosingBounds, element);
 					if (!this.Lassoing && element == primarySelection) {
 						FMatrix m = element.GetElementToAncestorMatrix(this.Picture);
-						emin = (float) m.RotationAngle;
-						smin = (float) m.ShearAngle;
+						rotationAngle = (float) m.RotationAngle;
+						shearAngle = (float) m.ShearAngle;
 					}
 				} else {
 					if (spinAdornmentVisible
@@ -695,14 +695,14 @@ namespace TorraNor.Drawing.Design
 							designer.ReferencePoint = spinAdornment.ReferencePoint;
 							break;
 						case ReferenceType.Center:
-							spinAdornment.Initialize(enclosingBounds, emin, smin);
+							spinAdornment.Initialize(enclosingBounds, rotationAngle, shearAngle);
 							designer.ReferencePoint = spinAdornment.ReferencePoint;
 							break;
 						case ReferenceType.Absolute:
 							if (designer.ConstantSpinLength) {
-								spinAdornment.Initialize(designer.ReferencePoint, emin, smin);
+								spinAdornment.Initialize(designer.ReferencePoint, rotationAngle, shearAngle);
 							} else {
-								spinAdornment.Initialize(enclosingBounds, designer.ReferencePoint, emin, smin);
+								spinAdornment.Initialize(enclosingBounds, designer.ReferencePoint, rotationAngle, shearAngle);
 							}
 							break;
 					}

@@ -21,11 +21,11 @@ namespace TorraNor.Drawing.Design {
 				return new StandardValuesCollection(null);
 
 			Picture picture = host.RootComponent as Picture;
-            ArrayList a = new ArrayList(picture.StyleDefinitions.Count);
-            foreach (Style s in picture.StyleDefinitions) {
-                a.Add(s.Name);
+            ArrayList names = new ArrayList(picture.StyleDefinitions.Count);
+            foreach (Style style in picture.StyleDefinitions) {
+                names.Add(style.Name);
             }
-			return new StandardValuesCollection(a);
+			return new StandardValuesCollection(names);
 		}
 	}
 }

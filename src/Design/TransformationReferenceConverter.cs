@@ -74,19 +74,19 @@ namespace TorraNor.Drawing.Design {
 			if (value is TransformationReference) {
 				TransformationReference reference = (TransformationReference) value;
 				if (destinationType == typeof(InstanceDescriptor)) {
-					Type typeOfThis = typeof(TransformationReference);
+					Type type = typeof(TransformationReference);
 					if (reference.Type == TransformationReferenceType.Absolute || reference.Type == TransformationReferenceType.Relative) {
 						string method;
 						if (reference.Type == TransformationReferenceType.Absolute)
 							method = "CreateAbsolute";
 						else
 							method = "CreateRelative";
-						MethodInfo methodInfo = typeOfThis.GetMethod(method, new Type[] { typeof(float), typeof(float) });
+						MethodInfo methodInfo = type.GetMethod(method, new Type[] { typeof(float), typeof(float) });
 						return new InstanceDescriptor(methodInfo, new object[] { reference.Location.X, reference.Location.Y });
 					}
 					else {
 						string field = reference.Type.ToString();
-						FieldInfo fieldInfo = typeOfThis.GetField(field);
+						FieldInfo fieldInfo = type.GetField(field);
 						return new InstanceDescriptor(fieldInfo, null);
 					}
 				}

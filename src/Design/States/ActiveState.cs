@@ -310,31 +310,31 @@ namespace TorraNor.Drawing.Design.States
 			// seems you can't set a value through a collection 'components' of the map (with parents of the map)
 			
 			if (changed) {
-				Picture policy = null;
+				Picture picture = null;
 	            IDesignerHost host = destination.DesignerHost;
 				bool isSited = true;
 	            foreach (Element element in elements)
 	            {
-					if (policy == null)
-						policy = element.PictureParent;		// assume all transform to the same policy - should be true anyway
+					if (picture == null)
+						picture = element.PictureParent;		// assume all transform to the same picture - should be true anyway
 					try {
 						FMatrix matrix;
 						if (element.TransformationReference.Type == TransformationReferenceType.Absolute)
-							matrix = element.GetElementToAncestorMatrix(policy);
+							matrix = element.GetElementToAncestorMatrix(picture);
 						else
-							matrix = element.GetParentToAncestorMatrix(policy);
-						Vector elementTranslation = element.Location + matrix.Inverse.TransformVector(translation);
+							matrix = element.GetParentToAncestorMatrix(picture);
+						Vector newLocation = element.Location + matrix.Inverse.TransformVector(translation);
 			
 						if (isSited) {
 	                        ElementDesigner designer = host.GetDesigner(element) as ElementDesigner;
 							if (designer == null)
 								isSited = false;
 							else
-	                            designer.Location = elementTranslation;
+	                            designer.Location = newLocation;
 						}
 
 						if (!isSited)
-							element.Location = elementTranslation;
+							element.Location = newLocation;
 					} catch (CheckoutException) {
 						changed = false;
 						break;

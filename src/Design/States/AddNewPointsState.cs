@@ -52,7 +52,7 @@ namespace TorraNor.Drawing.Design.States
 			
 			editing = d.ToolboxService.GetSelectedToolboxItem() == null;
 
-			target.Disposed += newObject_Disposed;
+			target.Disposed += target_Disposed;
 			pointCount = Points.Count;
 			d.View.PointAdornmentVisible = true;
 			d.View.PointAdornmentUseDesignerPoints = false;
@@ -217,8 +217,8 @@ namespace TorraNor.Drawing.Design.States
 				afterDot = -beforeDot;
 			}
 
-			int oneOrNegOne = beforeDot > afterDot ? 0 : 1;
-			movingIndex = originalSelection + oneOrNegOne;
+			int insertOffset = beforeDot > afterDot ? 0 : 1;
+			movingIndex = originalSelection + insertOffset;
 
 			Points.Insert(movingIndex, next);
 			Selection = movingIndex;
@@ -433,7 +433,7 @@ namespace TorraNor.Drawing.Design.States
 			}
 		}
 
-		private void newObject_Disposed(object sender, EventArgs e)
+		private void target_Disposed(object sender, EventArgs e)
 		{
 			target = null;
 			Abort();
@@ -500,7 +500,7 @@ namespace TorraNor.Drawing.Design.States
 			if (target != null)
 			{
 				RestoreTransformationReference();
-				target.Disposed -= newObject_Disposed;
+				target.Disposed -= target_Disposed;
 			}
 
 			target = null;

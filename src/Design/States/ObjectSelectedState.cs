@@ -190,11 +190,11 @@ namespace TorraNor.Drawing.Design.States
 			GroupDesigner designer;
 
 			parents.Clear();
-			foreach (Element parent in d.OrderedSelection)
+			foreach (Element element in d.OrderedSelection)
 			{
-				group = parent as Group;
+				group = element as Group;
 				if (group != null)
-					parents.Add(parent);
+					parents.Add(element);
 			}
 
 			if (parents.Count == 0)

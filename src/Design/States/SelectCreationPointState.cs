@@ -27,16 +27,16 @@ namespace TorraNor.Drawing.Design.States
 		public override void MouseDownLeft(Point point)
 		{
 			d.MouseBegin = point;
-			ElementToolboxItem resource = d.ToolboxService.GetSelectedToolboxItem()
+			ElementToolboxItem item = d.ToolboxService.GetSelectedToolboxItem()
 				as ElementToolboxItem;
 
-			if (resource == null)
+			if (item == null)
 			{
 				Abort();
 				return;
 			}
 
-			if (resource.MultiPoint)
+			if (item.MultiPoint)
 			{
 				ChangeState(State.SelectInitialSegment);
 			}
