@@ -65,8 +65,7 @@ namespace TorraNor.Drawing.Design {
 
         internal override System.Drawing.RectangleF RelativeBounds { 
             get {
-                Composite parent = RootPicture ;
-                return this.Group.GetRelativeBounds(parent) ;
+                return this.Group.GetRelativeBounds(RootPicture) ;
             }
             set {
                 Composite parent = RootPicture ;

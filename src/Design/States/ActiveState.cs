@@ -260,8 +260,7 @@ namespace TorraNor.Drawing.Design.States
 				if (movingElements.Count == 0)
 					return;
 
-				string name = "Drop";
-				using(DesignerTransaction dt = d.CreateTransaction(name)) {
+				using(DesignerTransaction dt = d.CreateTransaction("Drop")) {
 					Abort();
 					try {
 						d.Duplicates.AddRange(movingElements);

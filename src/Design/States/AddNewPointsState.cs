@@ -417,8 +417,7 @@ namespace TorraNor.Drawing.Design.States
 			{
 				try
 				{
-					string description = "Delete Point";
-					using (DesignerTransaction transaction = d.CreateTransaction(description))
+					using (DesignerTransaction transaction = d.CreateTransaction("Delete Point"))
 					{
 						d.RaiseComponentChanging(target, "Points");
 						Points.RemoveAt(Selection);
