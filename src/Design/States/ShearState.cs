@@ -97,11 +97,11 @@ namespace TorraNor.Drawing.Design.States
 		{
 			bool common = false;
 
-			FMatrix pic = e.GetParentToAncestorMatrix(d.Picture);
-			if (pic.IsUnequalScale)
+			FMatrix parentToPicture = e.GetParentToAncestorMatrix(d.Picture);
+			if (parentToPicture.IsUnequalScale)
 				common = true;
 
-			FMatrix combined = e.Matrix * pic;
+			FMatrix combined = e.Matrix * parentToPicture;
 			if (!common &&
 				(float) combined.RotationAngle != d.ReferenceAngle)
 				common = true;
@@ -124,7 +124,7 @@ namespace TorraNor.Drawing.Design.States
 					e.Shearing += shearing;
 
 				Vector transReference = e.TransformationReferencePoint;
-				Vector newReference = pic.Inverse.TransformPoint(
+				Vector newReference = parentToPicture.Inverse.TransformPoint(
 					d.ReferencePoint);
 
 				if (transReference != newReference)
