@@ -65,8 +65,7 @@ namespace TorraNor.Drawing.Design {
 
         internal override System.Drawing.RectangleF RelativeBounds { 
             get {
-                Composite parent = RootPicture ;
-                return this.Group.GetRelativeBounds(parent) ;
+                return this.Group.GetRelativeBounds(RootPicture) ;
             }
             set {
                 Composite parent = RootPicture ;
@@ -139,12 +138,12 @@ namespace TorraNor.Drawing.Design {
 
         internal void UnGroup() {
             ApplyTransformation();
-            Composite g = this.Group.Parent ;
+            Composite parent = this.Group.Parent ;
             RaiseComponentChanging("Elements") ;
-            RaiseComponentChanging(g, "Elements") ;
+            RaiseComponentChanging(parent, "Elements") ;
             this.Group.UnGroup();
             RaiseComponentChanged("Elements");
-            RaiseComponentChanged(g, "Elements");
+            RaiseComponentChanged(parent, "Elements");
             this.DesignerHost.DestroyComponent(this.Group);
         }
 

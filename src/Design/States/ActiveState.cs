@@ -187,7 +187,7 @@ namespace TorraNor.Drawing.Design.States
 
 							// set the fill attribute
 							if (element is Shape && !item.Filled) {
-                                properties["DrawAction"].SetValue((Shape)element, ShapeDrawAction.Edge);
+                                properties["DrawAction"].SetValue(element, ShapeDrawAction.Edge);
 							}
 						}
 					}
@@ -225,7 +225,7 @@ namespace TorraNor.Drawing.Design.States
 					drgevent.Effect = DragDropEffects.None;
 			} else if ((drgevent.Effect & (DragDropEffects.Copy | DragDropEffects.Move)) != 0) {
 				// 8 is the state of the CTRL key
-				if ((drgevent.KeyState & 8) != 0)
+				if ((drgevent.KeyState & KeyState.Control) != 0)
 					SetDragEffect(drgevent, DragDropEffects.Copy);
 				else
 					SetDragEffect(drgevent, DragDropEffects.Move);
@@ -260,8 +260,7 @@ namespace TorraNor.Drawing.Design.States
 				if (movingElements.Count == 0)
 					return;
 
-				string name = "Drop";
-				using(DesignerTransaction dt = d.CreateTransaction(name)) {
+				using(DesignerTransaction dt = d.CreateTransaction("Drop")) {
 					Abort();
 					try {
 						d.Duplicates.AddRange(movingElements);
@@ -310,31 +309,31 @@ namespace TorraNor.Drawing.Design.States
 			// seems you can't set a value through a collection 'components' of the map (with parents of the map)
 			
 			if (changed) {
-				Picture policy = null;
+				Picture picture = null;
 	            IDesignerHost host = destination.DesignerHost;
 				bool isSited = true;
 	            foreach (Element element in elements)
 	            {
-					if (policy == null)
-						policy = element.PictureParent;		// assume all transform to the same policy - should be true anyway
+					if (picture == null)
+						picture = element.PictureParent;		// assume all transform to the same picture - should be true anyway
 					try {
 						FMatrix matrix;
 						if (element.TransformationReference.Type == TransformationReferenceType.Absolute)
-							matrix = element.GetElementToAncestorMatrix(policy);
+							matrix = element.GetElementToAncestorMatrix(picture);
 						else
-							matrix = element.GetParentToAncestorMatrix(policy);
-						Vector elementTranslation = element.Location + matrix.Inverse.TransformVector(translation);
+							matrix = element.GetParentToAncestorMatrix(picture);
+						Vector newLocation = element.Location + matrix.Inverse.TransformVector(translation);
 			
 						if (isSited) {
 	                        ElementDesigner designer = host.GetDesigner(element) as ElementDesigner;
 							if (designer == null)
 								isSited = false;
 							else
-	                            designer.Location = elementTranslation;
+	                            designer.Location = newLocation;
 						}
 
 						if (!isSited)
-							element.Location = elementTranslation;
+							element.Location = newLocation;
 					} catch (CheckoutException) {
 						changed = false;
 						break;

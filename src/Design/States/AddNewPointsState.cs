@@ -52,7 +52,7 @@ namespace TorraNor.Drawing.Design.States
 			
 			editing = d.ToolboxService.GetSelectedToolboxItem() == null;
 
-			target.Disposed += newObject_Disposed;
+			target.Disposed += target_Disposed;
 			pointCount = Points.Count;
 			d.View.PointAdornmentVisible = true;
 			d.View.PointAdornmentUseDesignerPoints = false;
@@ -72,7 +72,7 @@ namespace TorraNor.Drawing.Design.States
 		/// <summary>
 		/// If we're in editing mode, enable clicking the Struce Drawing mode again to turn off creation.
 		/// </summary>
-		public override void CommmandStatus(CustomCommand command)
+		public override void CommandStatus(CustomCommand command)
 		{
 			if (editing && command.ControlID == ControlID.RootMode)
 			{
@@ -80,7 +80,7 @@ namespace TorraNor.Drawing.Design.States
 				return;
 			}
 			
-			base.CommmandStatus(command);
+			base.CommandStatus(command);
 		}
 		
 		/// <summary>
@@ -217,8 +217,8 @@ namespace TorraNor.Drawing.Design.States
 				afterDot = -beforeDot;
 			}
 
-			int oneOrNegOne = beforeDot > afterDot ? 0 : 1;
-			movingIndex = originalSelection + oneOrNegOne;
+			int insertOffset = beforeDot > afterDot ? 0 : 1;
+			movingIndex = originalSelection + insertOffset;
 
 			Points.Insert(movingIndex, next);
 			Selection = movingIndex;
@@ -417,8 +417,7 @@ namespace TorraNor.Drawing.Design.States
 			{
 				try
 				{
-					string description = "Delete Point";
-					using (DesignerTransaction transaction = d.CreateTransaction(description))
+					using (DesignerTransaction transaction = d.CreateTransaction("Delete Point"))
 					{
 						d.RaiseComponentChanging(target, "Points");
 						Points.RemoveAt(Selection);
@@ -433,7 +432,7 @@ namespace TorraNor.Drawing.Design.States
 			}
 		}
 
-		private void newObject_Disposed(object sender, EventArgs e)
+		private void target_Disposed(object sender, EventArgs e)
 		{
 			target = null;
 			Abort();
@@ -500,7 +499,7 @@ namespace TorraNor.Drawing.Design.States
 			if (target != null)
 			{
 				RestoreTransformationReference();
-				target.Disposed -= newObject_Disposed;
+				target.Disposed -= target_Disposed;
 			}
 
 			target = null;

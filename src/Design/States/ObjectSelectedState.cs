@@ -60,7 +60,7 @@ namespace TorraNor.Drawing.Design.States
 		/*
 		 * Group EditCommand methods
 		 */
-		public override void CommmandStatus(CustomCommand command)
+		public override void CommandStatus(CustomCommand command)
 		{
 			switch (command.ControlID)
 			{
@@ -94,7 +94,7 @@ namespace TorraNor.Drawing.Design.States
 
 				default:
 				{
-					base.CommmandStatus (command);
+					base.CommandStatus (command);
 					break;
 				}
 			}
@@ -190,11 +190,11 @@ namespace TorraNor.Drawing.Design.States
 			GroupDesigner designer;
 
 			parents.Clear();
-			foreach (Element parent in d.OrderedSelection)
+			foreach (Element element in d.OrderedSelection)
 			{
-				group = parent as Group;
+				group = element as Group;
 				if (group != null)
-					parents.Add(parent);
+					parents.Add(element);
 			}
 
 			if (parents.Count == 0)
