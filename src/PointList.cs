@@ -104,7 +104,7 @@ namespace TorraNor.Drawing
 		}
 
 		internal PointList(MultiPointShape parent)
-			: this(parent, 4)
+			: this(parent, DefaultCapacity)
 		{
 		}
 

@@ -81,7 +81,7 @@ namespace TorraNor.Drawing
 		/// Initializes a new instance of the <b>RectangleFList</b> class with the default capacity.
 		/// </summary>
 		public RectangleFList()
-			: this(4)
+			: this(DefaultCapacity)
 		{
 		}
 		

@@ -4,7 +4,7 @@ namespace TorraNor.Drawing
 {
 	internal sealed class TransformationList : ListBase
 	{
-		public TransformationList() : this(4) { }
+		public TransformationList() : this(DefaultCapacity) { }
 		public TransformationList(int capacity)
 		{
 			this.Items = CreateArray(capacity);

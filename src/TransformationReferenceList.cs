@@ -5,7 +5,7 @@ namespace TorraNor.Drawing
 {
 	internal sealed class TransformationReferenceList : ListBase
 	{
-		public TransformationReferenceList() : this(4) { }
+		public TransformationReferenceList() : this(DefaultCapacity) { }
 		public TransformationReferenceList(int capacity)
 		{
 			this.Items = CreateArray(capacity);
