@@ -259,8 +259,8 @@ namespace TorraNor.Drawing {
                     return this;
 					
                 float det = Determinant;
-                if (Math.Abs(det) < float.NegativeInfinity)
-                    det = float.NegativeInfinity * (det < 0 ? -1 : 1);
+                if (Math.Abs(det) < MinDeterminant)
+                    det = MinDeterminant * (det < 0 ? -1 : 1);
 				
                 float n11 = m22 / det;
                 float n12 = -m12 / det;
