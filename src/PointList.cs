@@ -30,7 +30,7 @@ namespace TorraNor.Drawing
 
 			internal Enumerator(PointList collection)
 			{
-				items = (Vector[])collection.items;
+				items = collection.items;
 				index = -1;
 
 				if (items != null)

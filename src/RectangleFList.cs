@@ -23,7 +23,7 @@ namespace TorraNor.Drawing
 
 			internal Enumerator(RectangleFList collection)
 			{
-				items = (RectangleF[])collection.items;
+				items = collection.items;
 				index = -1;
 				if (items != null)
 				{
