@@ -37,13 +37,13 @@ namespace TorraNor.Drawing
 
 		internal override Array CreateArray(int size)
 		{
-			Transformation[] chartAreas = new Transformation[size];
-			for (int i = 0; i < chartAreas.Length; i++)
+			Transformation[] transformations = new Transformation[size];
+			for (int i = 0; i < transformations.Length; i++)
 			{
-				ref Transformation area = ref chartAreas[i];
-				area = Transformation.Identity;
+				ref Transformation transformation = ref transformations[i];
+				transformation = Transformation.Identity;
 			}
-			return chartAreas;
+			return transformations;
 		}
 
 		public int Add(Transformation transform)

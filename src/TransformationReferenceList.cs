@@ -38,19 +38,19 @@ namespace TorraNor.Drawing
 
 		internal override Array CreateArray(int size)
 		{
-			TransformationReference[] shapes = new TransformationReference[size];
-			for (int i = 0; i < shapes.Length; i++)
+			TransformationReference[] references = new TransformationReference[size];
+			for (int i = 0; i < references.Length; i++)
 			{
-				ref TransformationReference shape = ref shapes[i];
-				shape = TransformationReference.Default;
+				ref TransformationReference reference = ref references[i];
+				reference = TransformationReference.Default;
 			}
-			return shapes;
+			return references;
 		}
 
-		public int Add(TransformationReference transform)
+		public int Add(TransformationReference reference)
 		{
 			int index = AddSlot();
-			((TransformationReference[])this.items)[index] = transform;
+			((TransformationReference[])this.items)[index] = reference;
 			return index;
 		}
 
