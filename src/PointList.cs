@@ -348,34 +348,34 @@ namespace TorraNor.Drawing
 			}
 
 			// Find the minimum and maximum points
-			float x2 = items[0].X, y2 = items[0].Y;
-			float x1 = x2, y1 = y2;
+			float right = items[0].X, bottom = items[0].Y;
+			float left = right, top = bottom;
 			for (int i = 1; i < Count; i++)
 			{
 				float x = items[i].X;
 				float y = items[i].Y;
 
-				if (x > x2)
+				if (x > right)
 				{
-					x2 = x;
+					right = x;
 				}
-				else if (x < x1)
+				else if (x < left)
 				{
-					x1 = x;
+					left = x;
 				}
 
-				if (y > y2)
+				if (y > bottom)
 				{
-					y2 = y;
+					bottom = y;
 				}
-				else if (y < y1)
+				else if (y < top)
 				{
-					y1 = y;
+					top = y;
 				}
 			}
 
 			// Return the bounding rectangle
-			return new RectangleF(x1, y1, x2 - x1, y2 - y1);
+			return new RectangleF(left, top, right - left, bottom - top);
 		}
 
 		private void Changed()
