@@ -74,21 +74,21 @@ namespace TorraNor.Drawing {
 				return;
 			}
             // Clockwize angle
-            double a = angle * Math.PI / 180.0;
+            double radians = angle * Math.PI / 180.0;
             // Rotation matrix
             double cosX;
             if (angle == 90 || angle == 270) {
                 cosX = 0;
             }
             else {
-                cosX = Math.Cos(a);
+                cosX = Math.Cos(radians);
             }
             double sinX;
             if (angle == 180 || angle == 360) {
                 sinX = 0;
             }
             else {
-                sinX = Math.Sin(a);
+                sinX = Math.Sin(radians);
             }
 			m11 = (float) cosX;
 			m12 = (float) sinX;

@@ -119,9 +119,9 @@ namespace TorraNor.Drawing
 		/// </summary>
 		public Vector Rotate(double degrees)
 		{
-			double a = degrees * Math.PI / 180.0;
-			double cos = Math.Cos(a);
-			double sin = Math.Sin(a);
+			double radians = degrees * Math.PI / 180.0;
+			double cos = Math.Cos(radians);
+			double sin = Math.Sin(radians);
 			return new Vector((float) (x * cos - y * sin), (float) (x * sin + y * cos));
 		}
 
