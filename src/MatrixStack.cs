@@ -30,9 +30,9 @@ namespace TorraNor.Drawing {
 		
         public Matrix Push() {
             if (size == array.Length) {
-                Matrix[] temp = new Matrix[2 * array.Length];
-                Array.Copy(array, 0, temp, 0, size);
-                array = temp;
+                Matrix[] larger = new Matrix[2 * array.Length];
+                Array.Copy(array, 0, larger, 0, size);
+                array = larger;
             }
             Matrix m = array[size];
             if (m == null) {

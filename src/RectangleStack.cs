@@ -29,9 +29,9 @@ namespace TorraNor.Drawing
 			if (size == array.Length)
 			{
 				// Expand space
-				Rectangle[] ns = new Rectangle[2 * array.Length];
-				Array.Copy(array, 0, ns, 0, size);
-				array = ns;
+				Rectangle[] larger = new Rectangle[2 * array.Length];
+				Array.Copy(array, 0, larger, 0, size);
+				array = larger;
 			}
 			array[size++] = r;
 		}
@@ -54,14 +54,14 @@ namespace TorraNor.Drawing
 				return;
 			}
 			
-			Rectangle ur = Top;
-			if (ur.IsEmpty)
+			Rectangle top = Top;
+			if (top.IsEmpty)
 			{
 				array[size - 1] = r;
 			}
 			else
 			{
-				array[size - 1] = Rectangle.Union(ur, r);
+				array[size - 1] = Rectangle.Union(top, r);
 			}
 		}
 	}
