@@ -172,11 +172,11 @@ namespace TorraNor.Drawing
 #endregion
 		public override string ToString()
 		{
-			string t = Type.ToString();
+			string typeName = Type.ToString();
 			if (Type != TransformationReferenceType.Absolute && Type != TransformationReferenceType.Relative)
-				return t;
+				return typeName;
 			else
-				return t + " " + Location.ToString();
+				return typeName + " " + Location.ToString();
 		}
 		public override bool Equals(object obj)
 		{ return obj is TransformationReference && this == (TransformationReference)obj; }
