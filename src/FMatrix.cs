@@ -74,21 +74,21 @@ namespace TorraNor.Drawing {
 				return;
 			}
             // Clockwize angle
-            double a = angle * Math.PI / 180.0;
+            double radians = angle * Math.PI / 180.0;
             // Rotation matrix
             double cosX;
             if (angle == 90 || angle == 270) {
                 cosX = 0;
             }
             else {
-                cosX = Math.Cos(a);
+                cosX = Math.Cos(radians);
             }
             double sinX;
             if (angle == 180 || angle == 360) {
                 sinX = 0;
             }
             else {
-                sinX = Math.Sin(a);
+                sinX = Math.Sin(radians);
             }
 			m11 = (float) cosX;
 			m12 = (float) sinX;
@@ -247,7 +247,7 @@ namespace TorraNor.Drawing {
 		
         private float Determinant {
             get {
-                return (float) (m11 * m22 - m12 * m21);
+                return m11 * m22 - m12 * m21;
             }
         }
 		
@@ -259,8 +259,8 @@ namespace TorraNor.Drawing {
                     return this;
 					
                 float det = Determinant;
-                if (Math.Abs(det) < float.NegativeInfinity)
-                    det = float.NegativeInfinity * (det < 0 ? -1 : 1);
+                if (Math.Abs(det) < MinDeterminant)
+                    det = MinDeterminant * (det < 0 ? -1 : 1);
 				
                 float n11 = m22 / det;
                 float n12 = -m12 / det;

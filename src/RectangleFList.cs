@@ -23,7 +23,7 @@ namespace TorraNor.Drawing
 
 			internal Enumerator(RectangleFList collection)
 			{
-				items = (RectangleF[])collection.items;
+				items = collection.items;
 				index = -1;
 				if (items != null)
 				{
@@ -81,7 +81,7 @@ namespace TorraNor.Drawing
 		/// Initializes a new instance of the <b>RectangleFList</b> class with the default capacity.
 		/// </summary>
 		public RectangleFList()
-			: this(4)
+			: this(DefaultCapacity)
 		{
 		}
 		

@@ -4,7 +4,7 @@ namespace TorraNor.Drawing
 {
 	internal sealed class TransformationList : ListBase
 	{
-		public TransformationList() : this(4) { }
+		public TransformationList() : this(DefaultCapacity) { }
 		public TransformationList(int capacity)
 		{
 			this.Items = CreateArray(capacity);
@@ -37,13 +37,13 @@ namespace TorraNor.Drawing
 
 		internal override Array CreateArray(int size)
 		{
-			Transformation[] chartAreas = new Transformation[size];
-			for (int i = 0; i < chartAreas.Length; i++)
+			Transformation[] transformations = new Transformation[size];
+			for (int i = 0; i < transformations.Length; i++)
 			{
-				ref Transformation area = ref chartAreas[i];
-				area = Transformation.Identity;
+				ref Transformation transformation = ref transformations[i];
+				transformation = Transformation.Identity;
 			}
-			return chartAreas;
+			return transformations;
 		}
 
 		public int Add(Transformation transform)
