@@ -247,7 +247,7 @@ namespace TorraNor.Drawing {
 		
         private float Determinant {
             get {
-                return m11 * m22 - m12 * m21;
+                return (float) (m11 * m22 - m12 * m21);
             }
         }
 		
