@@ -87,7 +87,7 @@ namespace TorraNor.Drawing.Styles.Design {
 			this.deleteButton.TabIndex = 4;
 			this.deleteButton.Text = "&Delete";
 			this.toolTip.SetToolTip(this.deleteButton, "Remove the dash-space combination that has focus.");
-			this.deleteButton.Click += new System.EventHandler(this.removeButton_Click);
+			this.deleteButton.Click += new System.EventHandler(this.deleteButton_Click);
 			// 
 			// newButton
 			// 
@@ -98,7 +98,7 @@ namespace TorraNor.Drawing.Styles.Design {
 			this.newButton.TabIndex = 3;
 			this.newButton.Text = "&New";
 			this.toolTip.SetToolTip(this.newButton, "Add a new dash-space combination.");
-			this.newButton.Click += new System.EventHandler(this.addButton_Click);
+			this.newButton.Click += new System.EventHandler(this.newButton_Click);
 			// 
 			// spaceLabel
 			// 
@@ -153,7 +153,7 @@ namespace TorraNor.Drawing.Styles.Design {
 		}
 		#endregion
 
-		private void addButton_Click(object sender, System.EventArgs e) {
+		private void newButton_Click(object sender, System.EventArgs e) {
 			AddControl().Focus();
 			this.sampleControl.Invalidate();
 		}
@@ -168,7 +168,7 @@ namespace TorraNor.Drawing.Styles.Design {
 			return control;
 		}
 
-		private void removeButton_Click(object sender, System.EventArgs e) {
+		private void deleteButton_Click(object sender, System.EventArgs e) {
 			if (!this.panel.Controls.Contains(this.current))
 				return;
 			Control control = this.current;

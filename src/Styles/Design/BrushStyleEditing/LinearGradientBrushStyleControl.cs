@@ -519,7 +519,7 @@ namespace TorraNor.Drawing.Styles.Design.BrushStyleEditing
             this.gradientColorsButton.Size = new System.Drawing.Size(160, 24);
             this.gradientColorsButton.TabIndex = 13;
             this.gradientColorsButton.Text = "Modify...";
-            this.gradientColorsButton.Click += new System.EventHandler(this.GradientColorsButton_Click);
+            this.gradientColorsButton.Click += new System.EventHandler(this.gradientColorsButton_Click);
             // 
             // gradientColorsLabel
             // 
@@ -1065,7 +1065,7 @@ namespace TorraNor.Drawing.Styles.Design.BrushStyleEditing
             UpdateControls();
         }
 
-        private void GradientColorsButton_Click(object sender, EventArgs e)
+        private void gradientColorsButton_Click(object sender, EventArgs e)
 		{
             newValue.GradientColors.Sort();
             GradientColor[] gradientColors = new GradientColor[newValue.GradientColors.Count];
