@@ -568,13 +568,13 @@ namespace TorraNor.Drawing.Styles.Design
           break;
       }
       defaultIncrement /= pageScale;
-      InititalizePaddingBox(leftPaddingBox, defaultIncrement);
-      InititalizePaddingBox(topPaddingBox, defaultIncrement);
-      InititalizePaddingBox(rightPaddingBox, defaultIncrement);
-      InititalizePaddingBox(bottomPaddingBox, defaultIncrement);
+      InitializePaddingBox(leftPaddingBox, defaultIncrement);
+      InitializePaddingBox(topPaddingBox, defaultIncrement);
+      InitializePaddingBox(rightPaddingBox, defaultIncrement);
+      InitializePaddingBox(bottomPaddingBox, defaultIncrement);
     }
 
-    private void InititalizePaddingBox(ComboBox box, double increment)
+    private void InitializePaddingBox(ComboBox box, double increment)
     {
       box.Items.Clear();
       box.Items.Add(Strings.DefaultString);
