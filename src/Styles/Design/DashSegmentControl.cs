@@ -8,7 +8,7 @@ namespace TorraNor.Drawing.Styles.Design {
 		private System.Windows.Forms.TextBox dashBox;
 		private System.Windows.Forms.TextBox spaceBox;
 		private System.ComponentModel.IContainer components;
-		private System.Windows.Forms.ToolTip toolTip1;
+		private System.Windows.Forms.ToolTip toolTip;
 		private DashSegment segment;
 		public DashSegmentControl() {
 			InitializeComponent();
@@ -27,7 +27,7 @@ namespace TorraNor.Drawing.Styles.Design {
 			this.components = new System.ComponentModel.Container();
 			this.dashBox = new System.Windows.Forms.TextBox();
 			this.spaceBox = new System.Windows.Forms.TextBox();
-			this.toolTip1 = new System.Windows.Forms.ToolTip(this.components);
+			this.toolTip = new System.Windows.Forms.ToolTip(this.components);
 			this.SuspendLayout();
 			// 
 			// dashBox
@@ -38,7 +38,7 @@ namespace TorraNor.Drawing.Styles.Design {
 			this.dashBox.Size = new System.Drawing.Size(64, 22);
 			this.dashBox.TabIndex = 0;
 			this.dashBox.Text = "1";
-			this.toolTip1.SetToolTip(this.dashBox, "Enter the length of the dash");
+			this.toolTip.SetToolTip(this.dashBox, "Enter the length of the dash");
 			this.dashBox.Validating += new System.ComponentModel.CancelEventHandler(this.dashBox_Validating);
 			// 
 			// spaceBox
@@ -50,7 +50,7 @@ namespace TorraNor.Drawing.Styles.Design {
 			this.spaceBox.Size = new System.Drawing.Size(64, 22);
 			this.spaceBox.TabIndex = 1;
 			this.spaceBox.Text = "1";
-			this.toolTip1.SetToolTip(this.spaceBox, "Enter the length of the space after the dash");
+			this.toolTip.SetToolTip(this.spaceBox, "Enter the length of the space after the dash");
 			this.spaceBox.Validating += new System.ComponentModel.CancelEventHandler(this.spaceBox_Validating);
 			// 
 			// DashSegmentControl
