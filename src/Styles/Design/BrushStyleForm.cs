@@ -361,9 +361,9 @@ namespace TorraNor.Drawing.Styles.Design
 
 			foreach (TabPage tabPage in tabControl.TabPages)
 			{
-				BrushStyleControlBase bsce = tabPage.Controls[0] as BrushStyleControlBase;
-				bsce.NewValue.Reset();
-				bsce.UpdateControls();
+				BrushStyleControlBase control = tabPage.Controls[0] as BrushStyleControlBase;
+				control.NewValue.Reset();
+				control.UpdateControls();
 			}
 
 			updatingControls = false;

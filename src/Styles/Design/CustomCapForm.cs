@@ -616,9 +616,9 @@ namespace TorraNor.Drawing.Styles.Design
 
                 using (Pen pen = new Pen(Color.Black, penWidth))
                 {
-                    using (CustomLineCap line = cap.ToCustomLineCap())
+                    using (CustomLineCap lineCap = cap.ToCustomLineCap())
                     {
-                        pen.CustomEndCap = line;
+                        pen.CustomEndCap = lineCap;
                         e.Graphics.DrawLine(pen, x, top, x, length);
                     }
                 }

@@ -807,10 +807,10 @@ namespace TorraNor.Drawing.Styles.Design
     {
       bool opacityIsSet = (this.newValue.BrushStyleIsSet && this.newValue.BrushStyle.OpacityIsSet);
       float oldOpacity = this.newValue.Opacity;
-      var cb = (ColorButton)sender;
-      Color color = cb.SelectedColor;
+      var button = (ColorButton)sender;
+      Color color = button.SelectedColor;
       var brushStyle = this.newValue.BrushStyle as SolidBrushStyle;
-      if (cb.ColorSelected)
+      if (button.ColorSelected)
       {
         if (brushStyle == null)
         {

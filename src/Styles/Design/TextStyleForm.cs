@@ -654,10 +654,10 @@ namespace TorraNor.Drawing.Styles.Design
       }
 
       // Enable the controls at the bottom
-      bool useDefault = !newValue.IsDefault;
-      resetButton.Enabled = useDefault;
-      sampleLabel.Enabled = useDefault;
-      samplePanel.Enabled = useDefault;
+      bool valueIsSet = !newValue.IsDefault;
+      resetButton.Enabled = valueIsSet;
+      sampleLabel.Enabled = valueIsSet;
+      samplePanel.Enabled = valueIsSet;
       samplePanel.Invalidate();
     }
 

@@ -1049,15 +1049,15 @@ namespace TorraNor.Drawing.Styles.Design.BrushStyleEditing
             newValue.BlendFactors.Sort();
             BlendFactor[] blendFactors = new BlendFactor[newValue.BlendFactors.Count];
             newValue.BlendFactors.CopyTo(blendFactors, 0);
-            using (BlendFactorsForm tForm = new BlendFactorsForm())
+            using (BlendFactorsForm form = new BlendFactorsForm())
             {
-                tForm.BlendFactors = blendFactors;
-                tForm.BrushStyle = this.newValue;
-                DialogResult result = this.BrushStyleForm.EditorService.ShowDialog(tForm);
+                form.BlendFactors = blendFactors;
+                form.BrushStyle = this.newValue;
+                DialogResult result = this.BrushStyleForm.EditorService.ShowDialog(form);
                 if (result != DialogResult.OK)
                     return;
 
-                blendFactors = tForm.BlendFactors;
+                blendFactors = form.BlendFactors;
                 newValue.BlendFactors.Clear();
                 if (blendFactors.Length > 2 || (blendFactors.Length == 2 && (blendFactors[0].Value != 0 || blendFactors[1].Value != 1)))
                     newValue.BlendFactors.AddRange(blendFactors);
@@ -1070,15 +1070,15 @@ namespace TorraNor.Drawing.Styles.Design.BrushStyleEditing
             newValue.GradientColors.Sort();
             GradientColor[] gradientColors = new GradientColor[newValue.GradientColors.Count];
             newValue.GradientColors.CopyTo(gradientColors, 0);
-            using (GradientColorsForm tForm = new GradientColorsForm())
+            using (GradientColorsForm form = new GradientColorsForm())
             {
-                tForm.GradientColors = gradientColors;
-                tForm.BrushStyle = this.newValue;
-                DialogResult result = this.BrushStyleForm.EditorService.ShowDialog(tForm);
+                form.GradientColors = gradientColors;
+                form.BrushStyle = this.newValue;
+                DialogResult result = this.BrushStyleForm.EditorService.ShowDialog(form);
                 if (result != DialogResult.OK)
                     return;
 
-                gradientColors = tForm.GradientColors;
+                gradientColors = form.GradientColors;
                 newValue.GradientColors.Clear();
                 if (gradientColors.Length > 2 || (gradientColors.Length == 2 && (gradientColors[0].Color != Color.White || gradientColors[1].Color != Color.Black)))
                     newValue.GradientColors.AddRange(gradientColors);
