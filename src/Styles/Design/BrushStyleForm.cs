@@ -260,7 +260,7 @@ namespace TorraNor.Drawing.Styles.Design
 		{
 			get
 			{
-				Control control = ((Control)tabControl.SelectedTab).Controls[0];
+				Control control = tabControl.SelectedTab.Controls[0];
 				return control as BrushStyleControlBase;
 			}
 		}

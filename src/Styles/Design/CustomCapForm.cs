@@ -147,7 +147,7 @@ namespace TorraNor.Drawing.Styles.Design
         /// <returns></returns>
         private static float BarValue(TrackBar bar)
         {
-            return ((float)(bar.Value - bar.Minimum) / (float)(bar.Maximum - bar.Minimum));
+            return ((float)(bar.Value - bar.Minimum) / (bar.Maximum - bar.Minimum));
         }
 
         /// <summary>
@@ -199,10 +199,10 @@ namespace TorraNor.Drawing.Styles.Design
             SetBarValue(widthScaleBar, (cap.WidthScale - minScale) / (maxScale - minScale));
 
             widthBox.Text = cap.Width.ToString();
-            SetBarValue(widthBar, cap.Width / widthRange + (float).5);
+            SetBarValue(widthBar, cap.Width / widthRange + 0.5f);
 
             heightBox.Text = cap.Height.ToString();
-            SetBarValue(heightBar, cap.Height / heightRange + (float).5);
+            SetBarValue(heightBar, cap.Height / heightRange + 0.5f);
 
             middleInsetBox.Text = cap.MiddleInset.ToString();
             float sliderRange = cap.Height - MiddleInsetMin;
@@ -864,7 +864,7 @@ namespace TorraNor.Drawing.Styles.Design
         /// </summary>
         private void widthBar_Scroll(object sender, System.EventArgs e)
         {
-            cap.Width = (BarValue(widthBar) - (float).5) * widthRange;
+            cap.Width = (BarValue(widthBar) - 0.5f) * widthRange;
             widthBox.Text = cap.Width.ToString();
             sampleControl.Invalidate();
         }
@@ -874,7 +874,7 @@ namespace TorraNor.Drawing.Styles.Design
         /// </summary>
         private void heightBar_Scroll(object sender, System.EventArgs e)
         {
-            cap.Height = (BarValue(heightBar) - (float).5) * heightRange;
+            cap.Height = (BarValue(heightBar) - 0.5f) * heightRange;
             SyncInsetToHeight();
             heightBox.Text = cap.Height.ToString();
             sampleControl.Invalidate();

@@ -696,7 +696,7 @@ namespace TorraNor.Drawing.Styles.Design
 
       System.Drawing.RectangleF paintRectangle = new System.Drawing.RectangleF(0, 0, samplePanel.Width, samplePanel.Height);
       // We must get current value each time, with the current bounds 
-      TextStyle currentValue = (TextStyle)newValue.Union(DrawContext.DefaultTextStyle);
+      TextStyle currentValue = newValue.Union(DrawContext.DefaultTextStyle);
 
       using (Font sampleFont = currentValue.ToFont())
       using (Brush drawingBrush = currentValue.ToBrush(paintRectangle))
@@ -820,7 +820,7 @@ namespace TorraNor.Drawing.Styles.Design
     private void alignmentBox_SelectedIndexChanged(object sender, EventArgs e)
     {
       if (updatingControls) return;
-      object value = (object)alignmentBox.Value;
+      object value = alignmentBox.Value;
       if (value == null)
       {
         newValue.ResetAlignment();
@@ -961,7 +961,7 @@ namespace TorraNor.Drawing.Styles.Design
     private void renderingHintBox_SelectedIndexChanged(object sender, EventArgs e)
     {
       if (updatingControls) return;
-      object value = (object)renderingHintBox.Value;
+      object value = renderingHintBox.Value;
       if (value == null)
       {
         newValue.ResetRenderingHint();
