@@ -1004,17 +1004,17 @@ namespace TorraNor.Drawing.Styles.Design
 
     private void startCapBox_DrawSample(object sender, DrawSampleEventArgs e)
     {
-      DrawSampleCap(e, (LineCap)e.Item, 0);
+      DrawSampleCap(e, (LineCap)e.Item, LineCap.Flat);
     }
 
     private void endCapBox_DrawSample(object sender, DrawSampleEventArgs e)
     {
-      DrawSampleCap(e, 0, (LineCap)e.Item);
+      DrawSampleCap(e, LineCap.Flat, (LineCap)e.Item);
     }
 
     private void dashCapBox_DrawSample(object sender, DrawSampleEventArgs e)
     {
-      var cap = (LineCap)0;
+      var cap = LineCap.Flat;
       switch ((DashCap)e.Item)
       {
         case DashCap.Flat:

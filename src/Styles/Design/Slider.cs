@@ -289,14 +289,14 @@ namespace TorraNor.Drawing.Styles.Design
 
 		protected override bool IsInputKey(Keys keyData)
 		{
-			switch ((int)keyData & 65535)
+			switch (keyData & Keys.KeyCode)
 			{
-				case (int)Keys.PageUp:
-				case (int)Keys.PageDown:
-				case (int)Keys.Left:
-				case (int)Keys.Up:
-				case (int)Keys.Right:
-				case (int)Keys.Down:
+				case Keys.PageUp:
+				case Keys.PageDown:
+				case Keys.Left:
+				case Keys.Up:
+				case Keys.Right:
+				case Keys.Down:
 					return true;
 				default:
 					return base.IsInputKey(keyData);
