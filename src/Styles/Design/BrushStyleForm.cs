@@ -260,8 +260,7 @@ namespace TorraNor.Drawing.Styles.Design
 		{
 			get
 			{
-				Control control = tabControl.SelectedTab.Controls[0];
-				return control as BrushStyleControlBase;
+				return tabControl.SelectedTab.Controls[0] as BrushStyleControlBase;
 			}
 		}
 

@@ -8,8 +8,7 @@ using System.Windows.Forms;
 namespace TorraNor.Drawing.Styles.Design {
 	public class PenStyleConverter : SubStyleConverter {
 		internal override string ConvertToStringCore (SubStyle value) {
-			PenStyle v = (PenStyle)value;
-			return v.PenType.ToString();
+			return ((PenStyle)value).PenType.ToString();
 		}
 		internal override InstanceDescriptor ConvertToInstanceDescriptor(SubStyle value) {
 			PenStyle style = (PenStyle)value;
@@ -49,9 +48,8 @@ namespace TorraNor.Drawing.Styles.Design {
 				)
 				isDefault = false;
 			
-			Type t = typeof(PenStyle);
 			ConstructorInfo constructor =
-				t.GetConstructor(paramTypes);
+				typeof(PenStyle).GetConstructor(paramTypes);
 			return new InstanceDescriptor(constructor, paramValues, isDefault);
 		}
 	}

@@ -20,8 +20,7 @@ namespace TorraNor.Drawing.Styles.Design
 		internal override void PaintValueCore(ITypeDescriptorContext context,
 			SubStyle value, Graphics graphics, Rectangle bounds)
 		{
-			TextStyle textValue = (TextStyle)value;
-			TextStyle style = textValue.Union(DrawContext.DefaultTextStyle);
+			TextStyle style = ((TextStyle)value).Union(DrawContext.DefaultTextStyle);
 			DrawContext.DefaultRenderStyle.ModifyGraphics(graphics);
 			style.ModifyGraphics(graphics);
 			using (Font font = style.ToFont())

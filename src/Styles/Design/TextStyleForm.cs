@@ -553,7 +553,6 @@ namespace TorraNor.Drawing.Styles.Design
     /// </summary>
     protected override void InitializePageDependentControls()
     {
-      string pageUnitString = pageUnit.ToString();
       double defaultIncrement = 5.0;
       switch (pageUnit)
       {

@@ -1131,8 +1131,7 @@ namespace TorraNor.Drawing.Styles.Design.BrushStyleEditing
 			else
 				newValue.GradientType = (GradientType)newValueObject;
 
-      string newAngleString = this.angleBox.Text;
-      if (newAngleString == Strings.DefaultString)
+      if (this.angleBox.Text == Strings.DefaultString)
           newValue.ResetAngle();
 			else
 			{
@@ -1199,8 +1198,7 @@ namespace TorraNor.Drawing.Styles.Design.BrushStyleEditing
 
         internal override Brush GetSampleBrush(Rectangle r)
         {
-            LinearGradientBrushStyle sample = (LinearGradientBrushStyle)newValue.Clone();
-            return sample.ToBrush(r);
+            return ((LinearGradientBrushStyle)newValue.Clone()).ToBrush(r);
         }
 
 		#endregion
