@@ -11,18 +11,18 @@ namespace TorraNor.Drawing.Styles.Design
 	{
 		internal override InstanceDescriptor ConvertToInstanceDescriptor(SubStyle value)
 		{	
-			SolidBrushStyle bp = (SolidBrushStyle)value;
+			SolidBrushStyle style = (SolidBrushStyle)value;
 			Type[] signature;
 			object[] args;
-			if (bp.ColorIsSet)
+			if (style.ColorIsSet)
 			{
 				signature = new Type[] {typeof(Color)};
-				args = new object[] {bp.Color};
+				args = new object[] {style.Color};
 			}
 			else
 			{
 				signature = new Type[] {typeof(float)};
-				args = new object[] {bp.Opacity};
+				args = new object[] {style.Opacity};
 			}
 			ConstructorInfo inf = typeof(SolidBrushStyle).GetConstructor(signature);
 			return new InstanceDescriptor(inf,args);
