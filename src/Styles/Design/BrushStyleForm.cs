@@ -260,8 +260,7 @@ namespace TorraNor.Drawing.Styles.Design
 		{
 			get
 			{
-				Control control = ((Control)tabControl.SelectedTab).Controls[0];
-				return control as BrushStyleControlBase;
+				return tabControl.SelectedTab.Controls[0] as BrushStyleControlBase;
 			}
 		}
 
@@ -361,9 +360,9 @@ namespace TorraNor.Drawing.Styles.Design
 
 			foreach (TabPage tabPage in tabControl.TabPages)
 			{
-				BrushStyleControlBase bsce = tabPage.Controls[0] as BrushStyleControlBase;
-				bsce.NewValue.Reset();
-				bsce.UpdateControls();
+				BrushStyleControlBase control = tabPage.Controls[0] as BrushStyleControlBase;
+				control.NewValue.Reset();
+				control.UpdateControls();
 			}
 
 			updatingControls = false;

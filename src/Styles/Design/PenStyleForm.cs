@@ -807,10 +807,10 @@ namespace TorraNor.Drawing.Styles.Design
     {
       bool opacityIsSet = (this.newValue.BrushStyleIsSet && this.newValue.BrushStyle.OpacityIsSet);
       float oldOpacity = this.newValue.Opacity;
-      var cb = (ColorButton)sender;
-      Color color = cb.SelectedColor;
+      var button = (ColorButton)sender;
+      Color color = button.SelectedColor;
       var brushStyle = this.newValue.BrushStyle as SolidBrushStyle;
-      if (cb.ColorSelected)
+      if (button.ColorSelected)
       {
         if (brushStyle == null)
         {
@@ -1004,17 +1004,17 @@ namespace TorraNor.Drawing.Styles.Design
 
     private void startCapBox_DrawSample(object sender, DrawSampleEventArgs e)
     {
-      DrawSampleCap(e, (LineCap)e.Item, 0);
+      DrawSampleCap(e, (LineCap)e.Item, LineCap.Flat);
     }
 
     private void endCapBox_DrawSample(object sender, DrawSampleEventArgs e)
     {
-      DrawSampleCap(e, 0, (LineCap)e.Item);
+      DrawSampleCap(e, LineCap.Flat, (LineCap)e.Item);
     }
 
     private void dashCapBox_DrawSample(object sender, DrawSampleEventArgs e)
     {
-      var cap = (LineCap)0;
+      var cap = LineCap.Flat;
       switch ((DashCap)e.Item)
       {
         case DashCap.Flat:

@@ -553,7 +553,6 @@ namespace TorraNor.Drawing.Styles.Design
     /// </summary>
     protected override void InitializePageDependentControls()
     {
-      string pageUnitString = pageUnit.ToString();
       double defaultIncrement = 5.0;
       switch (pageUnit)
       {
@@ -568,13 +567,13 @@ namespace TorraNor.Drawing.Styles.Design
           break;
       }
       defaultIncrement /= pageScale;
-      InititalizePaddingBox(leftPaddingBox, defaultIncrement);
-      InititalizePaddingBox(topPaddingBox, defaultIncrement);
-      InititalizePaddingBox(rightPaddingBox, defaultIncrement);
-      InititalizePaddingBox(bottomPaddingBox, defaultIncrement);
+      InitializePaddingBox(leftPaddingBox, defaultIncrement);
+      InitializePaddingBox(topPaddingBox, defaultIncrement);
+      InitializePaddingBox(rightPaddingBox, defaultIncrement);
+      InitializePaddingBox(bottomPaddingBox, defaultIncrement);
     }
 
-    private void InititalizePaddingBox(ComboBox box, double increment)
+    private void InitializePaddingBox(ComboBox box, double increment)
     {
       box.Items.Clear();
       box.Items.Add(Strings.DefaultString);
@@ -654,10 +653,10 @@ namespace TorraNor.Drawing.Styles.Design
       }
 
       // Enable the controls at the bottom
-      bool useDefault = !newValue.IsDefault;
-      resetButton.Enabled = useDefault;
-      sampleLabel.Enabled = useDefault;
-      samplePanel.Enabled = useDefault;
+      bool valueIsSet = !newValue.IsDefault;
+      resetButton.Enabled = valueIsSet;
+      sampleLabel.Enabled = valueIsSet;
+      samplePanel.Enabled = valueIsSet;
       samplePanel.Invalidate();
     }
 
@@ -696,7 +695,7 @@ namespace TorraNor.Drawing.Styles.Design
 
       System.Drawing.RectangleF paintRectangle = new System.Drawing.RectangleF(0, 0, samplePanel.Width, samplePanel.Height);
       // We must get current value each time, with the current bounds 
-      TextStyle currentValue = (TextStyle)newValue.Union(DrawContext.DefaultTextStyle);
+      TextStyle currentValue = newValue.Union(DrawContext.DefaultTextStyle);
 
       using (Font sampleFont = currentValue.ToFont())
       using (Brush drawingBrush = currentValue.ToBrush(paintRectangle))
@@ -820,7 +819,7 @@ namespace TorraNor.Drawing.Styles.Design
     private void alignmentBox_SelectedIndexChanged(object sender, EventArgs e)
     {
       if (updatingControls) return;
-      object value = (object)alignmentBox.Value;
+      object value = alignmentBox.Value;
       if (value == null)
       {
         newValue.ResetAlignment();
@@ -961,7 +960,7 @@ namespace TorraNor.Drawing.Styles.Design
     private void renderingHintBox_SelectedIndexChanged(object sender, EventArgs e)
     {
       if (updatingControls) return;
-      object value = (object)renderingHintBox.Value;
+      object value = renderingHintBox.Value;
       if (value == null)
       {
         newValue.ResetRenderingHint();
