@@ -30,9 +30,9 @@ namespace TorraNor.Drawing
     {
       this.elements = new ElementCollection( this, original.elements.Count );
 
-      foreach ( Element e in original.elements )
+      foreach ( Element child in original.elements )
       {
-        this.elements.Add( e.Clone() );
+        this.elements.Add( child.Clone() );
       }
     }
 
