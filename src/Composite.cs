@@ -321,33 +321,25 @@ namespace TorraNor.Drawing
     /// <include file='doc\Composite.uex' path='docs/doc[@for="Composite.PointPageToChild"]/*' />
     public Vector PointPageToChild( Vector point )
     {
-      FMatrix m = GetChildToPageMatrix();
-      m = m.Inverse;
-      return m.TransformPoint( point );
+      return GetChildToPageMatrix().Inverse.TransformPoint( point );
     }
 
     /// <include file='doc\Composite.uex' path='docs/doc[@for="Composite.PointDeviceToChild"]/*' />
     public Vector PointDeviceToChild( Vector point )
     {
-      FMatrix m = GetChildToDeviceMatrix();
-      m = m.Inverse;
-      return m.TransformPoint( point );
+      return GetChildToDeviceMatrix().Inverse.TransformPoint( point );
     }
 
     /// <include file='doc\Composite.uex' path='docs/doc[@for="Composite.VectorPageToChild"]/*' />
     public Vector VectorPageToChild( Vector vector )
     {
-      FMatrix m = GetChildToPageMatrix();
-      m = m.Inverse;
-      return m.TransformVector( vector );
+      return GetChildToPageMatrix().Inverse.TransformVector( vector );
     }
 
     /// <include file='doc\Composite.uex' path='docs/doc[@for="Composite.VectorDeviceToChild"]/*' />
     public Vector VectorDeviceToChild( Vector vector )
     {
-      FMatrix m = GetChildToDeviceMatrix();
-      m = m.Inverse;
-      return m.TransformVector( vector );
+      return GetChildToDeviceMatrix().Inverse.TransformVector( vector );
     }
 
     /// <include file='doc\Composite.uex' path='docs/doc[@for="Composite.RectanglePageToChild"]/*' />
