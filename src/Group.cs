@@ -107,13 +107,13 @@ namespace TorraNor.Drawing {
         }
 
 
-        private void MoveChild(Element e, Vector delta) {
-            if (e.TransformationReference.Type == TransformationReferenceType.Absolute) {
-                FMatrix inverse = e.Matrix.Inverse;
-                e.Location = e.Location + inverse.TransformVector(delta);
+        private void MoveChild(Element child, Vector delta) {
+            if (child.TransformationReference.Type == TransformationReferenceType.Absolute) {
+                FMatrix inverse = child.Matrix.Inverse;
+                child.Location = child.Location + inverse.TransformVector(delta);
             }
             else {
-                e.Location += delta;
+                child.Location += delta;
             }
         }
 
@@ -125,10 +125,10 @@ namespace TorraNor.Drawing {
         }
 
 
-        private void SetInternalBounds(RectangleF b) {
+        private void SetInternalBounds(RectangleF bounds) {
             flags.InternalBounds = false;
-            if (b != internalBounds) {
-                internalBounds = b;
+            if (bounds != internalBounds) {
+                internalBounds = bounds;
                 TransformProperty transformProperty = base.GetTransformProperty();
                 if (transformProperty != null)
                     transformProperty.BoundsChanged();
@@ -176,9 +176,9 @@ namespace TorraNor.Drawing {
             }
             bool internalBoundsBefore = flags.InternalBounds;
             ChangeType parentType;
-            bool parentFlag, localFlag;
-            if (flags.CompositeChanged(type, out parentType, out parentFlag, out localFlag) && parent != null)
-                parent.ChildChanged(this, parentType, parentFlag);
+            bool addToPrepareDrawList, addToDisplayUpdateList;
+            if (flags.CompositeChanged(type, out parentType, out addToPrepareDrawList, out addToDisplayUpdateList) && parent != null)
+                parent.ChildChanged(this, parentType, addToPrepareDrawList);
             if (internalBoundsBefore != flags.InternalBounds) {
                 if (transformProperty == null)
                     transformProperty = base.GetTransformProperty();
