@@ -705,13 +705,13 @@ namespace TorraNor.Drawing
 			bool internalBounds = flags.InternalBounds;
 
 			ChangeType notifyType;
-			bool invalidate, addToUpdateList;
+			bool addToPrepareDrawList, addToUpdateList;
 
-			if (flags.CompositeChanged(type, out notifyType, out invalidate, out addToUpdateList))
+			if (flags.CompositeChanged(type, out notifyType, out addToPrepareDrawList, out addToUpdateList))
 			{
 				// if we're part of another picture, notify it of the change
 				if (parent != null)
-					parent.ChildChanged(this, notifyType, invalidate);
+					parent.ChildChanged(this, notifyType, addToPrepareDrawList);
 				else if (Control != null)
 				{
 					// notify the display if it needs to be updated
@@ -840,7 +840,7 @@ namespace TorraNor.Drawing
 				return false;
 
 			// used to create a Graphics object to render to
-			Graphics pntGraph = null;
+			Graphics graphics = null;
 			bool updated = false;
 
 			try
@@ -924,13 +924,13 @@ namespace TorraNor.Drawing
 				finally
 				{
 					// set the paint region for the graphics object
-					pntGraph = control.CreateGraphics();
+					graphics = control.CreateGraphics();
 					if (e != null)
 						buffer.UnionClipRegion(e.ClipRectangle);
 
 					// terminate the DrawContext
 					if (updated)
-						buffer.EndDisplayPass(drawContext, pntGraph);
+						buffer.EndDisplayPass(drawContext, graphics);
 					else
 						buffer.Reset();
 				}
@@ -941,11 +941,11 @@ namespace TorraNor.Drawing
 			}
 			finally
 			{
-				if (pntGraph != null)
+				if (graphics != null)
 				{
 					try
 					{
-						pntGraph.Dispose();
+						graphics.Dispose();
 					}
 					catch
 					{
