@@ -296,8 +296,7 @@ namespace TorraNor.Drawing
 		{
 			get 
 			{
-				CompositeTransformProperty ctp = UpdateInternalBounds();
-				return ctp.Location;
+				return UpdateInternalBounds().Location;
 			}
 			set { UpdateInternalBounds().Location = value; }
 		}
@@ -316,8 +315,7 @@ namespace TorraNor.Drawing
 		{
 			get 
 			{
-				CompositeTransformProperty ctp = UpdateInternalBounds();
-				return ctp.Size;
+				return UpdateInternalBounds().Size;
 			}
 			set { UpdateInternalBounds().Size = value; }
 		}
@@ -336,8 +334,7 @@ namespace TorraNor.Drawing
 		{
 			get 
 			{
-				CompositeTransformProperty ctp = UpdateInternalBounds();
-				return ctp.Bounds;
+				return UpdateInternalBounds().Bounds;
 			}
 			set 
 			{
@@ -757,8 +754,7 @@ namespace TorraNor.Drawing
 				element.Shareable = true;
 
 			// compute internal bounds
-			CompositeTransformProperty ctp = UpdateInternalBounds();
-			RectangleF rect = ctp.InternalBounds;
+			RectangleF rect = UpdateInternalBounds().InternalBounds;
 			rect.Inflate(4.0f, 4.0f);
 			EraseRectangle = rect;			
 		}
@@ -848,8 +844,7 @@ namespace TorraNor.Drawing
 				TopBufferProperty buffer = (TopBufferProperty)GetProperty(TopBufferProperty.Key);
 
 				// begin the new draw
-				Size vis = control.ClientSize;
-				buffer.BeginDisplayPass(drawContext, vis, false);
+				buffer.BeginDisplayPass(drawContext, control.ClientSize, false);
 				updated = true;
 				try
 				{
