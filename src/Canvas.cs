@@ -16,13 +16,13 @@ namespace TorraNor.Drawing
 			}
 			else
 			{
-				using (TextureBrush b = new TextureBrush(c.BackgroundImage))
+				using (TextureBrush brush = new TextureBrush(c.BackgroundImage))
 				{
-					System.Drawing.Drawing2D.Matrix m = b.Transform;
+					System.Drawing.Drawing2D.Matrix transform = brush.Transform;
 					Rectangle r = c.DisplayRectangle;
-					m.Translate((float) r.X, (float) r.Y);
-					b.Transform = m;
-					g.FillRectangle(b, r);
+					transform.Translate((float) r.X, (float) r.Y);
+					brush.Transform = transform;
+					g.FillRectangle(brush, r);
 				}
 			}
 		}
@@ -65,9 +65,9 @@ namespace TorraNor.Drawing
 					{ return; }
 				if (picture != null && picture.Control == this)
 				{
-					Picture p = picture;
+					Picture oldPicture = picture;
 					picture = null;
-					p.Control = null;
+					oldPicture.Control = null;
 				}
 				picture = value;
 				if (picture != null)
@@ -87,10 +87,10 @@ namespace TorraNor.Drawing
 			updatingScrollSize = true;
 			try
 			{
-				System.Drawing.Size s = Size.Ceiling(picture.TransformedBounds.Size);
+				System.Drawing.Size pictureSize = Size.Ceiling(picture.TransformedBounds.Size);
 				AutoScrollMinSize = new Size(
-					s.Width + (AutoScrollMargin.Width * 2),
-					s.Height + (AutoScrollMargin.Height * 2));
+					pictureSize.Width + (AutoScrollMargin.Width * 2),
+					pictureSize.Height + (AutoScrollMargin.Height * 2));
 				picture.UpdateScrollOffset(this);
 			}
 			finally
@@ -232,10 +232,10 @@ namespace TorraNor.Drawing
 		}
 		protected virtual void OnIdleMouseMove(MouseEventArgs e)
 		{
-			MouseEventHandler eh = IdleMouseMove;
-			if (eh != null)
+			MouseEventHandler handler = IdleMouseMove;
+			if (handler != null)
 			{
-				eh(this, e);
+				handler(this, e);
 			}
 		}
 
@@ -277,18 +277,18 @@ namespace TorraNor.Drawing
 		}
 		protected virtual void OnClientDragOver(DragEventArgs drgevent)
 		{
-			DragEventHandler eh = ClientDragOver;
-			if (eh != null)
+			DragEventHandler handler = ClientDragOver;
+			if (handler != null)
 			{
-				eh(this, drgevent);
+				handler(this, drgevent);
 			}
 		}
 		protected virtual void OnClientIdleDragOver(DragEventArgs drgevent)
 		{
-			DragEventHandler eh = ClientIdleDragOver;
-			if (eh != null)
+			DragEventHandler handler = ClientIdleDragOver;
+			if (handler != null)
 			{
-				eh(this, drgevent);
+				handler(this, drgevent);
 			}
 		}
 		protected override void OnDragLeave(EventArgs e)
@@ -310,10 +310,10 @@ namespace TorraNor.Drawing
 		}
 		protected virtual void OnClientDragDrop(DragEventArgs drgevent)
 		{
-			DragEventHandler eh = ClientDragDrop;
-			if (eh != null)
+			DragEventHandler handler = ClientDragDrop;
+			if (handler != null)
 			{
-				eh(this, drgevent);
+				handler(this, drgevent);
 			}
 		}
 		private DragEventArgs CreateClientDragEvent(DragEventArgs drgevent)
