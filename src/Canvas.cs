@@ -320,7 +320,7 @@ namespace TorraNor.Drawing
 		{
 			Point mousePoint = this.PointToClient(new Point(drgevent.X, drgevent.Y));
 			// Mono's drag and drop gives no key state: take the Ctrl key (8) from the keyboard.
-			int keyState = drgevent.KeyState | ((ModifierKeys & Keys.Control) != 0 ? 8 : 0);
+			int keyState = drgevent.KeyState | ((ModifierKeys & Keys.Control) != 0 ? KeyState.Control : 0);
 			return new DragEventArgs(drgevent.Data, keyState, mousePoint.X, mousePoint.Y, drgevent.AllowedEffect, drgevent.Effect);
 		}
 		protected override void OnPaint(PaintEventArgs e)
