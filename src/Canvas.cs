@@ -20,7 +20,7 @@ namespace TorraNor.Drawing
 				{
 					System.Drawing.Drawing2D.Matrix transform = brush.Transform;
 					Rectangle r = c.DisplayRectangle;
-					transform.Translate((float) r.X, (float) r.Y);
+					transform.Translate(r.X, r.Y);
 					brush.Transform = transform;
 					g.FillRectangle(brush, r);
 				}
