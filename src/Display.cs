@@ -92,8 +92,8 @@ namespace TorraNor.Drawing
       }
       for ( int i = 0; i < updateList.Count; i++ )
       {
-        Picture p = (Picture)updateList[i];
-        p.AnimationUpdate();
+        Picture picture = (Picture)updateList[i];
+        picture.AnimationUpdate();
       }
 
       updateList.Clear();
