@@ -10,7 +10,7 @@ namespace TorraNor.Drawing
 		// Static Functions
 		//
     // Debug Level accessors
-    private static DisplayTrace dt = new DisplayTrace();
+    private static DisplayTrace instance = new DisplayTrace();
     [Flags]
       /// <include file='doc\DisplayTrace.uex' path='docs/doc[@for="DisplayTrace.Flags"]/*' />
     public enum Flags : uint
@@ -62,44 +62,44 @@ namespace TorraNor.Drawing
     /// <include file='doc\DisplayTrace.uex' path='docs/doc[@for="DisplayTrace.TraceElements"]/*' />
     public static bool TraceElements
     {
-      get { return dt.AllSet( Flags.Elements ); }
-      set { dt.SetFlags( Flags.Elements, value ); }
+      get { return instance.AllSet( Flags.Elements ); }
+      set { instance.SetFlags( Flags.Elements, value ); }
     }
     /// <include file='doc\DisplayTrace.uex' path='docs/doc[@for="DisplayTrace.TraceFlags"]/*' />
     public static bool TraceFlags
     {
-      get { return dt.AllSet( Flags.ElementFlags ); }
-      set { dt.SetFlags( Flags.ElementFlags, value ); }
+      get { return instance.AllSet( Flags.ElementFlags ); }
+      set { instance.SetFlags( Flags.ElementFlags, value ); }
     }
     /// <include file='doc\DisplayTrace.uex' path='docs/doc[@for="DisplayTrace.TracePixelBounds"]/*' />
     public static bool TracePixelBounds
     {
-      get { return dt.AllSet( Flags.PixelBounds ); }
-      set { dt.SetFlags( Flags.PixelBounds, value ); }
+      get { return instance.AllSet( Flags.PixelBounds ); }
+      set { instance.SetFlags( Flags.PixelBounds, value ); }
     }
     /// <include file='doc\DisplayTrace.uex' path='docs/doc[@for="DisplayTrace.TraceClipping"]/*' />
     public static bool TraceClipping
     {
-      get { return dt.AllSet( Flags.Clipping ); }
-      set { dt.SetFlags( Flags.Clipping, value ); }
+      get { return instance.AllSet( Flags.Clipping ); }
+      set { instance.SetFlags( Flags.Clipping, value ); }
     }
     /// <include file='doc\DisplayTrace.uex' path='docs/doc[@for="DisplayTrace.TraceBranches"]/*' />
     public static bool TraceBranches
     {
-      get { return dt.AllSet( Flags.Branches ); }
-      set { dt.SetFlags( Flags.Branches, value ); }
+      get { return instance.AllSet( Flags.Branches ); }
+      set { instance.SetFlags( Flags.Branches, value ); }
     }
 
     /// <include file='doc\DisplayTrace.uex' path='docs/doc[@for="DisplayTrace.TraceAny"]/*' />
     public static bool TraceAny
     {
-      get { return dt.AnySet( Flags.All ); }
+      get { return instance.AnySet( Flags.All ); }
     }
     /// <include file='doc\DisplayTrace.uex' path='docs/doc[@for="DisplayTrace.TraceAll"]/*' />
     public static bool TraceAll
     {
-      get { return dt.AllSet( Flags.All ); }
-      set { dt.SetFlags( Flags.All, value ); }
+      get { return instance.AllSet( Flags.All ); }
+      set { instance.SetFlags( Flags.All, value ); }
     }
 
     private static int indent = 0;
@@ -146,7 +146,7 @@ namespace TorraNor.Drawing
     }
     private static void WriteFlagsLine( string location, string formatString, params object[] args )
     {
-      if( dt != null && TraceFlags )
+      if( instance != null && TraceFlags )
       {
         WriteLine( location, formatString, args );
       }
