@@ -246,11 +246,10 @@ namespace TorraNor.Drawing
 				if (!penStyle.TransformWidth || matrix == null || matrix.IsIdentity)
 					return PixelSize;
 			
-				Matrix	m = WorldToDeviceMatrix;
 				Vector	v1;
 				Vector	v2;
 				
-				CoordMath.GetBasis(m, out v1, out v2);
+				CoordMath.GetBasis(WorldToDeviceMatrix, out v1, out v2);
 
 				return (float) (squareRoot2/Math.Max((v1 + v2).Length, (v2 - v1).Length));
 			}
