@@ -314,14 +314,14 @@ namespace TorraNor.Drawing
 			get {return flagsStack.Top;}
 		}
 
-		internal ElementFlags PushCompositePrepareDrawFlags(ElementFlags f)
+		internal ElementFlags PushCompositePrepareDrawFlags(ElementFlags flags)
 		{
-			return flagsStack.PushCompositePrepareDraw(f);
+			return flagsStack.PushCompositePrepareDraw(flags);
 		}
 
-		internal ElementFlags PushCompositeDrawFlags(ElementFlags f)
+		internal ElementFlags PushCompositeDrawFlags(ElementFlags flags)
 		{
-			return flagsStack.PushCompositeDraw(f);
+			return flagsStack.PushCompositeDraw(flags);
 		}
 
 		internal void PushDisableErase()
@@ -454,9 +454,9 @@ namespace TorraNor.Drawing
 			}
 		}
 		
-		private void SetupPenTransform(PenStyle s)
+		private void SetupPenTransform(PenStyle penStyle)
 		{
-			if (matrix == null || s.TransformWidth || s.Width == 0)
+			if (matrix == null || penStyle.TransformWidth || penStyle.Width == 0)
 			{
 				//	Check if the pen was transformed and set pen to default if it was
 				if (pen == transformedPen)
