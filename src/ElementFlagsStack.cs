@@ -31,17 +31,17 @@ namespace TorraNor.Drawing {
         }
 		
 	
-        public ElementFlags PushCompositePrepareDraw(ElementFlags f) {
-            ElementFlags r = f.CombineCompositePrepareDraw(Top);
-            Push(r);
-            return r;
+        public ElementFlags PushCompositePrepareDraw(ElementFlags flags) {
+            ElementFlags combined = flags.CombineCompositePrepareDraw(Top);
+            Push(combined);
+            return combined;
         }
 		
 	
-        public ElementFlags PushCompositeDraw(ElementFlags f) {
-            ElementFlags r = f.CombineCompositeDraw(Top);
-            Push(r);
-            return r;
+        public ElementFlags PushCompositeDraw(ElementFlags flags) {
+            ElementFlags combined = flags.CombineCompositeDraw(Top);
+            Push(combined);
+            return combined;
         }
 		
 	
@@ -55,13 +55,13 @@ namespace TorraNor.Drawing {
         }
 		
 		
-        private void Push(ElementFlags f) {
+        private void Push(ElementFlags flags) {
             if (size == array.Length) {
-                ElementFlags[] temp = new ElementFlags[2 * array.Length];
-                Array.Copy(array, 0, temp, 0, size);
-                array = temp;
+                ElementFlags[] newArray = new ElementFlags[2 * array.Length];
+                Array.Copy(array, 0, newArray, 0, size);
+                array = newArray;
             }
-            array[size++] = f;
+            array[size++] = flags;
         }
 		
 		
