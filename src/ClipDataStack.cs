@@ -38,9 +38,9 @@ namespace TorraNor.Drawing
 		{
 			if (size == array.Length)
 			{
-				ClipData[] ns = new ClipData[2 * array.Length];
-				Array.Copy(array, 0, ns, 0, size);
-				array = ns;
+				ClipData[] newArray = new ClipData[2 * array.Length];
+				Array.Copy(array, 0, newArray, 0, size);
+				array = newArray;
 			}
 			array[size++] = new ClipData(state, eraseClip, drawClip);
 		}
