@@ -138,12 +138,12 @@ namespace TorraNor.Drawing {
         public bool Enabled { get { return AllSet(Flags.Enabled); } }
         public bool Visible { get { return !AllSet(Flags.DisableDraw); } }
         public bool Shareable { get { return AllSet(Flags.Shareable); } }
-        public bool EraseRectangle { get { return AllSet(Flags.Closed); } set { SetFlags(Flags.Closed, value); } }
+        public bool EraseRectangle { get { return AllSet(Flags.EraseRectangle); } set { SetFlags(Flags.EraseRectangle, value); } }
         public bool Closed { get { return AllSet(Flags.Closed); } set { SetFlags(Flags.Closed, value); } }
         public bool Filled { get { return AllSet(Flags.Filled); } set { SetFlags(Flags.Filled, value); } }
         public bool Edged { get { return AllSet(Flags.Edged); } set { SetFlags(Flags.Edged, value); } }
-        public bool PictureInitializing { get { return AllSet(Flags.Filled); } set { SetFlags(Flags.Filled, value); } }
-        public bool AlwaysScaleOnPageChange { get { return AllSet(Flags.Edged); } set { SetFlags(Flags.Edged, value); } }
+        public bool PictureInitializing { get { return AllSet(Flags.PictureInitializing); } set { SetFlags(Flags.PictureInitializing, value); } }
+        public bool AlwaysScaleOnPageChange { get { return AllSet(Flags.AlwaysScaleOnPageChange); } set { SetFlags(Flags.AlwaysScaleOnPageChange, value); } }
         
         //-----
         // Events to Caller
