@@ -3,7 +3,7 @@ namespace TorraNor.Drawing {
         [System.FlagsAttribute()]
         private enum Flags : uint {
             Empty = 0,
-            HitPath = (uint)1,
+            HitPath = 1,
             PixelBounds = HitPath << 1,
             ParentPixelBounds = PixelBounds << 1,
             Prune = ParentPixelBounds << 1,
