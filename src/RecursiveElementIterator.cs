@@ -106,19 +106,19 @@ namespace TorraNor.Drawing
 				} 
 				else if (top.index > -1)
 				{
-					Element e = top.collection[top.index];
+					Element element = top.collection[top.index];
 
 					// This returns the elements in root-to-leaf order.
-					Picture pict = e as Picture;
-					if (pict != null && recursePictures)
+					Picture picture = element as Picture;
+					if (picture != null && recursePictures)
 					{
-						locations.Push(new Location(pict.Elements));
+						locations.Push(new Location(picture.Elements));
 					}
 
-					Group g = e as Group;
-					if (g != null)
+					Group group = element as Group;
+					if (group != null)
 					{
-						locations.Push(new Location(g.Elements));
+						locations.Push(new Location(group.Elements));
 					}
 					top = Top;
 				}
