@@ -500,9 +500,9 @@ namespace TorraNor.Drawing
 
 		internal RectangleF GetInternalBounds()
 		{
-			RectangleF tmp = TransformedBounds;
+			RectangleF bounds = TransformedBounds;
 			flags.InternalBounds = false;
-			return tmp;
+			return bounds;
 		}
 		 
 		 
