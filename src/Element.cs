@@ -17,7 +17,7 @@ namespace TorraNor.Drawing
 	[ToolboxItem(typeof(ElementToolboxItem))]
 	[Designer(typeof(ElementDesigner))]
 	[DesignerCategory("Component")]
-	[ToolboxItemFilter("TorraNor.Drawing.Picture", ToolboxItemFilterType.Require)]
+	[ToolboxItemFilter(Picture.ToolboxFilter, ToolboxItemFilterType.Require)]
 	[DefaultEvent("MouseDown")]
 	public abstract class Element : IComponent, IDisposable, ICloneable
 	{
