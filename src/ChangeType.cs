@@ -5,7 +5,6 @@ namespace TorraNor.Drawing
     //     Defines constant that have to do with changing something.
     public enum ChangeType
     {
-        // Type: TorraNor.Drawing.ChangeType
         Nothing = 0,
         PictureInvalidated = 1,
         Display = 2,
