@@ -17,7 +17,7 @@ namespace TorraNor.Drawing
 	[ToolboxItem(typeof(ElementToolboxItem))]
 	[Designer(typeof(ElementDesigner))]
 	[DesignerCategory("Component")]
-	[ToolboxItemFilter("TorraNor.Drawing.Picture", ToolboxItemFilterType.Require)]
+	[ToolboxItemFilter(Picture.ToolboxFilter, ToolboxItemFilterType.Require)]
 	[DefaultEvent("MouseDown")]
 	public abstract class Element : IComponent, IDisposable, ICloneable
 	{
@@ -500,9 +500,9 @@ namespace TorraNor.Drawing
 
 		internal RectangleF GetInternalBounds()
 		{
-			RectangleF tmp = TransformedBounds;
+			RectangleF bounds = TransformedBounds;
 			flags.InternalBounds = false;
-			return tmp;
+			return bounds;
 		}
 		 
 		 

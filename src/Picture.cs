@@ -296,8 +296,7 @@ namespace TorraNor.Drawing
 		{
 			get 
 			{
-				CompositeTransformProperty ctp = UpdateInternalBounds();
-				return ctp.Location;
+				return UpdateInternalBounds().Location;
 			}
 			set { UpdateInternalBounds().Location = value; }
 		}
@@ -316,8 +315,7 @@ namespace TorraNor.Drawing
 		{
 			get 
 			{
-				CompositeTransformProperty ctp = UpdateInternalBounds();
-				return ctp.Size;
+				return UpdateInternalBounds().Size;
 			}
 			set { UpdateInternalBounds().Size = value; }
 		}
@@ -336,8 +334,7 @@ namespace TorraNor.Drawing
 		{
 			get 
 			{
-				CompositeTransformProperty ctp = UpdateInternalBounds();
-				return ctp.Bounds;
+				return UpdateInternalBounds().Bounds;
 			}
 			set 
 			{
@@ -705,13 +702,13 @@ namespace TorraNor.Drawing
 			bool internalBounds = flags.InternalBounds;
 
 			ChangeType notifyType;
-			bool invalidate, addToUpdateList;
+			bool addToPrepareDrawList, addToUpdateList;
 
-			if (flags.CompositeChanged(type, out notifyType, out invalidate, out addToUpdateList))
+			if (flags.CompositeChanged(type, out notifyType, out addToPrepareDrawList, out addToUpdateList))
 			{
 				// if we're part of another picture, notify it of the change
 				if (parent != null)
-					parent.ChildChanged(this, notifyType, invalidate);
+					parent.ChildChanged(this, notifyType, addToPrepareDrawList);
 				else if (Control != null)
 				{
 					// notify the display if it needs to be updated
@@ -757,8 +754,7 @@ namespace TorraNor.Drawing
 				element.Shareable = true;
 
 			// compute internal bounds
-			CompositeTransformProperty ctp = UpdateInternalBounds();
-			RectangleF rect = ctp.InternalBounds;
+			RectangleF rect = UpdateInternalBounds().InternalBounds;
 			rect.Inflate(4.0f, 4.0f);
 			EraseRectangle = rect;			
 		}
@@ -840,7 +836,7 @@ namespace TorraNor.Drawing
 				return false;
 
 			// used to create a Graphics object to render to
-			Graphics pntGraph = null;
+			Graphics graphics = null;
 			bool updated = false;
 
 			try
@@ -848,8 +844,7 @@ namespace TorraNor.Drawing
 				TopBufferProperty buffer = (TopBufferProperty)GetProperty(TopBufferProperty.Key);
 
 				// begin the new draw
-				Size vis = control.ClientSize;
-				buffer.BeginDisplayPass(drawContext, vis, false);
+				buffer.BeginDisplayPass(drawContext, control.ClientSize, false);
 				updated = true;
 				try
 				{
@@ -924,13 +919,13 @@ namespace TorraNor.Drawing
 				finally
 				{
 					// set the paint region for the graphics object
-					pntGraph = control.CreateGraphics();
+					graphics = control.CreateGraphics();
 					if (e != null)
 						buffer.UnionClipRegion(e.ClipRectangle);
 
 					// terminate the DrawContext
 					if (updated)
-						buffer.EndDisplayPass(drawContext, pntGraph);
+						buffer.EndDisplayPass(drawContext, graphics);
 					else
 						buffer.Reset();
 				}
@@ -941,11 +936,11 @@ namespace TorraNor.Drawing
 			}
 			finally
 			{
-				if (pntGraph != null)
+				if (graphics != null)
 				{
 					try
 					{
-						pntGraph.Dispose();
+						graphics.Dispose();
 					}
 					catch
 					{
