@@ -21,7 +21,7 @@ namespace TorraNor.Drawing.Design
 	/// <summary>
 	/// Designer for the Picture component.
 	/// </summary>
-	[ToolboxItemFilter("TorraNor.Drawing.Picture", ToolboxItemFilterType.Require)]
+	[ToolboxItemFilter(Picture.ToolboxFilter, ToolboxItemFilterType.Require)]
 	public class RootDesigner : ComponentDesigner, IRootDesigner, IToolboxUser
 	{
 		const string ToolboxCategory = "Drawing";
@@ -1998,7 +1998,7 @@ namespace TorraNor.Drawing.Design
 		/// the true rootClass name so that when the attribute on the root designer is checked in the property grid we
 		/// get a true answer.  (The true name won't have a toolbox item.)
 		/// </remarks>
-		[ToolboxItemFilter("TorraNor.Drawing.Picture", ToolboxItemFilterType.Custom)]
+		[ToolboxItemFilter(Picture.ToolboxFilter, ToolboxItemFilterType.Custom)]
 		[Serializable]
 		private class PictureToolboxItem : ElementToolboxItem
 		{
